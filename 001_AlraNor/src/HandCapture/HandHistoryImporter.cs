@@ -1,0 +1,432 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using bNJogy3i8Q9M9mgqTwY;
+using Fe9ZMSrXqk1m3O4tSkE;
+using HandContexts;
+using HandHistories.Converters;
+using HandHistoryImport;
+using Microsoft.Practices.ServiceLocation;
+using Notifications2;
+using Overlay;
+using pFo3sT3Txsm35Aplw9y;
+using PncaoLrLedcuEjcfUBL;
+using AlraNor.Common.Linq;
+using AlraNor.Common.Log;
+using AlraNor.Common.Resources;
+using AlraNor.Common.WinApi;
+using AlraNor.Settings;
+using Prism.Events;
+using ujb8hUN3WW7jL1p16iw;
+using XmlSnapshotModels;
+
+namespace HandCapture
+{
+    class HandHistoryImporter : IHandHistoryImporter
+    {
+        /// <summary>
+        /// Win32 event ids passed to SetWinEventHook: object destroyed and object location changed.
+        /// Each hook is registered for exactly one event, using the same id as both min and max.
+        /// </summary>
+        private const uint EventObjectDestroy = 0x8001;
+        private const uint EventObjectLocationChange = 0x800B;
+        /// <summary>
+        /// Zero is the out-of-context flag, so callbacks run in this process through its message
+        /// loop rather than being injected into the target process.
+        /// </summary>
+        private const uint WineventOutOfContext = 0;
+
+        private readonly Lazy<CaptureService> _captureService;
+
+        private bool _isBusy;
+        private readonly IDictionary<uint, IntPtr> _catchMoveMappingHook;
+        private readonly IDictionary<uint, IntPtr> _catchCloseMappingHook;
+        /// <summary>
+        /// Static so the static hook callbacks can look up overlays by native window handle; it is
+        /// shared by every importer instance and is not synchronized, so callers rely on the busy
+        /// flag and the dispatcher for ordering.
+        /// </summary>
+        protected static readonly Dictionary<IntPtr, ClientWindowOverlay> windowEntries = new Dictionary<IntPtr, ClientWindowOverlay>();
+        protected readonly IEventAggregator eventAggregator;
+        /// <summary>
+        /// Delegates are held in static fields so the garbage collector never frees them while
+        /// native WinEvent hooks still call into them; a delegate built inline per call could be
+        /// collected and leave the hook calling freed memory.
+        /// </summary>
+        private static readonly WinApi.WinEventDelegate LocationChangeDelegate = IntrnalCatchedMovedWindow;
+        private static readonly WinApi.WinEventDelegate CloseObjectDelegate = IntrnalCatchedClosedWindow;
+
+        public HandHistoryImporter()
+        {
+            _captureService = new Lazy<CaptureService>(() => ServiceLocator.Current.GetInstance<CaptureService>());
+            _catchMoveMappingHook = new Dictionary<uint, IntPtr>();
+            _catchCloseMappingHook = new Dictionary<uint, IntPtr>();
+            eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
+        }
+
+        protected virtual INotificationSink Queue()
+        {
+            return _captureService.Value;
+        }
+
+        protected virtual bool IsTestMode()
+        {
+            return false;
+        }
+
+        public bool IsBusy()
+        {
+            return _isBusy;
+        }
+
+        public void SetBusy(bool value)
+        {
+            _isBusy = value;
+        }
+
+        public virtual void Import(HandContext handHistoryData)
+        {
+            try
+            {
+                // The name is cleaned first because both the window title and the file key for
+                // tournaments-or-tables read the stored TableName.
+                handHistoryData.GetHandHistory().TableName = this.CleanTableName(handHistoryData.GetHandHistory().TableName);
+                var title = BuildTableTitle(handHistoryData);
+
+                TrackWindow(handHistoryData.GetWindowHandle(), title);
+
+                var convertanble = CreateMessage(handHistoryData);
+
+                Queue().Receive(convertanble);
+            }
+            catch (Exception ex)
+            {
+                // Any failure in cleaning, titling, tracking or sending only logs the hand id and
+                // handle; the hand is not queued.
+                LogProvider.Log.Error(this,
+                    $"error adding window: {handHistoryData.GetHandHistory().HandId} - {handHistoryData.GetWindowHandle()}", ex);
+            }
+        }
+
+        public virtual void ActivateWindows(IntPtr[] _existingWindows)
+        {
+            _existingWindows.ForEach(UnCatchActiveWindow);
+        }
+
+        public virtual void PostText(string title, IntPtr pokerWindowIntPtr)
+        {
+        }
+
+        public virtual void PostKey(string message, IntPtr pokerWindowIntPtr)
+        {
+            SettingsModel settings = ServiceLocator.Current.GetInstance<ISettingsStore>().lNpMFkN2oxL();
+
+            // Warnings are suppressed only when settings load and DisableWarnings is set; missing
+            // settings still publish the warning.
+            if (settings != null && settings.DisableWarnings)
+                return;
+
+            eventAggregator.GetEvent<WarningEvent>()
+                .Publish(new WarningMessage(CommonResourceManager.Instance.GetResourceString(message), pokerWindowIntPtr));
+        }
+
+        public virtual void Cancel()
+        {
+            try
+            {
+                // Hooks are removed before the overlays are closed so no move or destroy callback
+                // arrives for an overlay that is being torn down.
+                FreeMemory();
+
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    foreach (var catchedWindow in windowEntries.Values)
+                        catchedWindow?.Close();
+                });
+
+                windowEntries.Clear();
+            }
+            catch (Exception ex)
+            {
+                LogProvider.Log.Error(this, "Error Unhooking", ex);
+            }
+        }
+
+        protected virtual XmlSnapshot CreateMessage(HandContext handHistoryData)
+        {
+            var ipokerConvertor = new IpokerConverter();
+            var ipokerHand = ipokerConvertor.Convert(handHistoryData.GetHandHistory());
+
+            var convertanble = new XmlSnapshot();
+
+            convertanble.PlayerId = handHistoryData.GetHandHistory().HandId.ToString();
+            convertanble.Document = ipokerHand.ToHandHistoryXmlDocument();
+            // Tournament hands are keyed by tournament id and cash hands by the cleaned table
+            // name, so hands from one tournament share a key across tables.
+            convertanble.FileKey = handHistoryData.GetHandHistory().GameDescription.IsTournament
+                ? handHistoryData.GetHandHistory().GameDescription.Tournament.TournamentId
+                : handHistoryData.GetHandHistory().TableName;
+
+            return convertanble;
+        }
+
+        protected virtual void TrackWindow(IntPtr pokerWindowHandle, string title)
+        {
+            if (pokerWindowHandle == IntPtr.Zero)
+                return;
+
+            ClientWindowOverlay existingWindow;
+
+            // A known handle only gets its overlay title refreshed; a new handle is checked,
+            // hooked, attached on the UI thread and then recorded.
+            if (!windowEntries.TryGetValue(pokerWindowHandle, out existingWindow))
+            {
+                try
+                {
+                    // The hand can arrive after its window has gone, for example when the player
+                    // has left the table; no overlay or hook is created then.
+                    if (!WinApi.IsWindow(pokerWindowHandle))
+                    {
+                        LogProvider.Log.Info(this, $"Ignoring Title {title} because of no handle -{pokerWindowHandle} - left or actual hand");
+                        return;
+                    }
+                    SetupMovingCatcher(pokerWindowHandle);
+
+                    existingWindow = CreateWindowEntry();
+
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        existingWindow.Attach(pokerWindowHandle, title);
+                    });
+
+                    // Recorded only after Attach succeeds; if anything throws, the handle stays
+                    // unknown and the next hand tries again.
+                    windowEntries.Add(pokerWindowHandle, existingWindow);
+                    LogProvider.Log.Info(this, $"Catched Title {title} with Handle {pokerWindowHandle}");
+                }
+                catch (Exception ex)
+                {
+                    LogProvider.Log.Error(this, $"error locating window: {pokerWindowHandle}", ex);
+                }
+
+                return;
+            }
+            WinApi.SetWindowText(existingWindow.GetOverlayHandle(), title);
+        }
+
+        protected virtual string BuildTableTitle(HandContext handHistoryData)
+        {
+            // Limit text is "- SB/BB" for cash tables; the tournament title strips the leading "-
+            // ". Both are empty when there is no game description or limit.
+            var limit = handHistoryData.GetHandHistory().GameDescription != null && handHistoryData.GetHandHistory().GameDescription.Limit != null ? $"- {handHistoryData.GetHandHistory().GameDescription.Limit.SmallBlind}/{handHistoryData.GetHandHistory().GameDescription.Limit.BigBlind}" : "";
+
+            // A missing game description is treated as a cash table.
+            if (handHistoryData.GetHandHistory().GameDescription == null || !handHistoryData.GetHandHistory().GameDescription.IsTournament)
+            {
+                return $"CC: {handHistoryData.GetHandHistory().TableName} - {handHistoryData.GetWindowHandle()} {limit}(PPPokerCC (c)www.vendor.example)";
+            }
+
+            return
+                $"CCT: {handHistoryData.GetHandHistory().GameDescription.Tournament.TournamentName} ({handHistoryData.GetHandHistory().GameDescription.Identifier}) {limit.Replace("- ", string.Empty)} (PPPokerCC (c)www.vendor.example)";
+        }
+
+        /// <summary>
+        /// Replacements run in order, so earlier, longer tokens must come before the shorter tokens
+        /// contained in them; for example "POKER5POKER=lI0I-" is removed before the bare
+        /// "POKER5POKER", and both before "Club". A null name throws here and is caught in Import.
+        /// </summary>
+        protected virtual string CleanTableName(string tablename)
+        {
+            return tablename.Trim()
+                .Replace("Serie10Autumn500K-", string.Empty)
+                .Replace("[#B]", string.Empty)
+                .Replace("[B]", string.Empty)
+                .Replace("ClubVIPClub-", string.Empty)
+                .Replace("PCz@PPPL65-", string.Empty)
+                .Replace("PGz=Phish$-", string.Empty)
+                .Replace("POKER5POKER=lI0I-", string.Empty)
+                .Replace("!!!DemoŽŽŽ+", string.Empty)
+                .Replace("POKER5POKER", string.Empty)
+                .Replace("Club", string.Empty)
+                .Replace("- ", "nl")
+                .Replace("Billion", string.Empty)
+                .Replace("nuts-", string.Empty)
+                .Replace("HU-", string.Empty)
+                .Replace("NL ", string.Empty)
+                .Replace("razHAT", string.Empty)
+                .Replace("Serie", string.Empty)
+                .Replace("Ä…", string.Empty)
+                .Replace("ÄŤ", string.Empty)
+                .Replace("Äľ", string.Empty)
+                .Replace("Ĺ‰", string.Empty)
+                .Replace("Ăł", string.Empty)
+                .Replace("Ĺ™", string.Empty)
+                .Replace("Ĺ—", "s");
+        }
+
+        protected virtual ClientWindowOverlay CreateWindowEntry()
+        {
+            return new ClientWindowOverlay(HandleSource.cKA7BnLw5J());
+        }
+
+        private static void IntrnalCatchedMovedWindow(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,
+            int idChild, uint dwEventThread, uint dwmsEventTime)
+        {
+            // Only events for the window object itself (id 0, no child) are handled; moves of
+            // carets, cursors or child elements also raise this event and are ignored.
+            if (idObject != 0 ||
+                idChild != 0)
+            {
+                return;
+            }
+
+            ClientWindowOverlay catchedWindowHooked;
+            if (windowEntries.TryGetValue(hwnd, out catchedWindowHooked))
+            {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    try
+                    {
+                        catchedWindowHooked.Reposition();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogProvider.Log.Error(typeof(HandHistoryImporter), "Error catching moved window", ex);
+                    }
+                });
+            }
+        }
+
+        private static void IntrnalCatchedClosedWindow(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,
+            int idChild, uint dwEventThread, uint dwmsEventTime)
+        {
+            // Destroy events also fire for child objects; only a top-level object destroy with id
+            // 0 and no child removes the overlay.
+            if (idObject != 0 ||
+                idChild != 0)
+            {
+                return;
+            }
+
+            ClientWindowOverlay catchedWindowHooked;
+
+            if (windowEntries.TryGetValue(hwnd, out catchedWindowHooked))
+            {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    try
+                    {
+                        catchedWindowHooked.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogProvider.Log.Error(typeof(HandHistoryImporter), "Error remove from catching list", ex);
+                    }
+                });
+
+                // Removal runs after the synchronous dispatcher call, so the overlay is closed
+                // before its handle leaves the map even if Close throws and is logged.
+                windowEntries.Remove(hwnd);
+                LogProvider.Log.Info(typeof(HandHistoryImporter), $"Window: {catchedWindowHooked.Title} Destroyed by closing handle: {hwnd}");
+            }
+        }
+
+        #region win-hook
+        private void SetupMovingCatcher(IntPtr hwnd)
+        {
+            var threadId = new uint();
+            WinApi.GetWindowThreadProcessId(hwnd, ref threadId);
+
+            // A zero thread id means the handle could not be resolved, so no hook is installed;
+            // the overlay is still created by the caller.
+            if (threadId == 0)
+            {
+                return;
+            }
+
+
+            // Hooks are per thread, not per window, so one pair covers every table window owned by
+            // the same client thread; the maps stop a second hook on a thread that is already
+            // hooked.
+            if (!this._catchMoveMappingHook.ContainsKey(threadId))
+            {
+                // Hooks are installed on the UI thread because out-of-context callbacks are
+                // delivered to the thread that registered them and need its message loop.
+                Application.Current.Dispatcher.Invoke(() => HookLocation(threadId));
+            }
+
+            if (!this._catchCloseMappingHook.ContainsKey(threadId))
+            {
+                Application.Current.Dispatcher.Invoke(() => HookDestroy(threadId));
+            }
+
+
+        }
+
+        private void HookLocation(uint threadId)
+        {
+            var result = WinApi.SetWinEventHook(
+                EventObjectLocationChange,
+                EventObjectLocationChange,
+                IntPtr.Zero,
+                LocationChangeDelegate,
+                threadId,
+                0,
+                WineventOutOfContext);
+
+            // Add throws if the thread is already present, which the ContainsKey checks in
+            // SetupMovingCatcher prevent. A failed hook handle of zero is stored as well, and
+            // FreeMemory passes it to UnhookWinEvent.
+            _catchMoveMappingHook.Add(threadId, result);
+        }
+
+        private void HookDestroy(uint threadId)
+        {
+            var result = WinApi.SetWinEventHook(
+                EventObjectDestroy,
+                EventObjectDestroy,
+                IntPtr.Zero,
+                CloseObjectDelegate,
+                threadId,
+                0,
+                WineventOutOfContext);
+
+            _catchCloseMappingHook.Add(threadId, result);
+        }
+
+        /// <summary>
+        /// Unhooks every registered WinEvent hook and clears both maps so the next tracked window
+        /// registers fresh hooks.
+        /// </summary>
+        private void FreeMemory()
+        {
+            _catchMoveMappingHook.Values.ForEach(moveHook => WinApi.UnhookWinEvent(moveHook));
+            _catchCloseMappingHook.Values.ForEach(closeHook => WinApi.UnhookWinEvent(closeHook));
+            _catchMoveMappingHook.Clear();
+            _catchCloseMappingHook.Clear();
+        }
+
+        private void UnCatchActiveWindow(IntPtr hwnd)
+        {
+            ClientWindowOverlay hookedWindow;
+            try
+            {
+                if (windowEntries.TryGetValue(hwnd, out hookedWindow))
+                {
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        hookedWindow.Close();
+                    });
+
+                    windowEntries.Remove(hwnd);
+                    LogProvider.Log.Info(this, $"removed Hook on window: {hookedWindow.Title} - {hwnd}");
+                }
+            }
+            catch (Exception ex)
+            {
+                LogProvider.Log.Error(this, $"Error removing catcher from window - {hwnd}", ex);
+            }
+        }
+        #endregion
+    }
+}
