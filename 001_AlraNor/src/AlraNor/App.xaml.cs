@@ -240,6 +240,8 @@ namespace AlraNor
         private void App_OnExit(object sender, ExitEventArgs e)
         {
             var processMonitor = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IObservableFeed>();
+            // The feed's workers run while the main window is up; stopping them pauses the feed.
+            processMonitor?.Stop();
             // Only a paused feed is reset on exit.
             if (processMonitor != null && processMonitor.IsPaused())
                 processMonitor.Reset();

@@ -37,7 +37,7 @@ namespace AutoImportSetup
         /// should only run after this returns true, since the client may hold or overwrite its
         /// settings file.
         /// </summary>
-        public virtual bool ValidateNotRunning(MessageDialog result)
+        public virtual bool CheckRequirement(MessageDialog result)
         {
             if (IsPokerClientRunning())
             {

@@ -23,7 +23,7 @@ namespace ClientVersionChecks {
         dialog.Notification = string.Format(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(23840)), installedVersion, MinimumVersion);
         // The dialog action opens a link taken from resources, so the user can fetch a newer
         // client.
-        dialog.fe4SgW0Ptm(() => BrowserHelper.OpenLinkInBrowser(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(49358))));
+        dialog.SetOkAction(() => BrowserHelper.OpenLinkInBrowser(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(49358))));
         return false;
       }
       return true;

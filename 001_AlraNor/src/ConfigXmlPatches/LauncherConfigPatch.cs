@@ -10,7 +10,7 @@ namespace ConfigXmlPatches {
   internal class LauncherConfigPatch : IConfigPatch {
     private static readonly string[] AttributesToReset;
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public bool IsConfigPatched() {
+    public bool IsApplied() {
       string configPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.x8ArELXJ8EL(20698), Localization.StringTable.x8ArELXJ8EL(23742), Localization.StringTable.x8ArELXJ8EL(24864));
       if (!File.Exists(configPath)) {
         LogProvider.Log.Error(this, Localization.StringTable.x8ArELXJ8EL(24886) + configPath + Localization.StringTable.x8ArELXJ8EL(7376));
@@ -23,7 +23,7 @@ namespace ConfigXmlPatches {
       return document.SelectSingleNode(Localization.StringTable.x8ArELXJ8EL(24978)) != null;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void ApplyPatch() {
+    public void Apply() {
       XmlNode settingsNode;
       string configPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.x8ArELXJ8EL(20698), Localization.StringTable.x8ArELXJ8EL(23742), Localization.StringTable.x8ArELXJ8EL(24864));
       if (!File.Exists(configPath)) {

@@ -119,7 +119,7 @@ namespace HandCapture
 
         public virtual void PostKey(string message, IntPtr pokerWindowIntPtr)
         {
-            SettingsModel settings = ServiceLocator.Current.GetInstance<ISettingsStore>().lNpMFkN2oxL();
+            SettingsModel settings = ServiceLocator.Current.GetInstance<ISettingsStore>().GetSettings();
 
             // Warnings are suppressed only when settings load and DisableWarnings is set; missing
             // settings still publish the warning.
@@ -138,7 +138,7 @@ namespace HandCapture
                 // arrives for an overlay that is being torn down.
                 FreeMemory();
 
-                Application.Current.Dispatcher.Invoke(() =>
+                OnUiThread(() =>
                 {
                     foreach (var catchedWindow in windowEntries.Values)
                         catchedWindow?.Close();
@@ -194,7 +194,7 @@ namespace HandCapture
 
                     existingWindow = CreateWindowEntry();
 
-                    Application.Current.Dispatcher.Invoke(() =>
+                    OnUiThread(() =>
                     {
                         existingWindow.Attach(pokerWindowHandle, title);
                     });
@@ -331,6 +331,15 @@ namespace HandCapture
             }
         }
 
+        /// <summary>
+        /// Runs the action on the UI thread. Kept apart so Import, Cancel and ActivateWindows name no
+        /// WPF type and still compile where WPF is absent.
+        /// </summary>
+        private static void OnUiThread(Action action)
+        {
+            Application.Current.Dispatcher.Invoke(action);
+        }
+
         #region win-hook
         private void SetupMovingCatcher(IntPtr hwnd)
         {
@@ -413,7 +422,7 @@ namespace HandCapture
             {
                 if (windowEntries.TryGetValue(hwnd, out hookedWindow))
                 {
-                    Application.Current.Dispatcher.Invoke(() =>
+                    OnUiThread(() =>
                     {
                         hookedWindow.Close();
                     });

@@ -36,7 +36,7 @@ namespace PPPokerBase {
 namespace SettingsStorage {
 	internal interface ISettingsStore {
 		void SaveSettings (AlraNor.Settings.SettingsModel settings);
-		AlraNor.Settings.SettingsModel LoadSettings ();
+		AlraNor.Settings.SettingsModel GetSettings ();
 	}
 }
 
@@ -61,7 +61,7 @@ namespace Refreshing {
 
 namespace Installation {
 	internal interface IDatabaseInstaller {
-		bool ValidateLicense (MessageDialog dialog);
+		bool CheckRequirement (MessageDialog dialog);
 		MessageDialog Install ();
 	}
 }
@@ -84,18 +84,18 @@ namespace Options {
 
 namespace Licensing2 {
 	internal interface ILicenseManager {
-		bool IsValid ();
-		bool CanImportHand (HandHistory handHistory);
-		bool IsLicensed ();
-		bool Authenticate (string email, string key);
-		string ParseKey (string key);
-		IEnumerable<ILicenseInfo> GetFeatures ();
+		bool HasActivatedLicense ();
+		bool IsHandWithinLicenseLimits (HandHistory handHistory);
+		bool RefreshLicenses ();
+		bool ActivateSerial (string serial, string licenseEmail);
+		string EncryptPayload (string text);
+		IEnumerable<ILicenseInfo> GetLicenses ();
 		bool IsTrial { get; }
-		bool IsTrialExpired ();
-		bool CanUpgrade ();
-		bool IsExpired ();
+		bool HasExpiringLicense ();
+		bool HasValidActivation ();
+		bool HasAnyLicense ();
 		bool IsUpgradable { get; }
-		AlraNor.Licensing.LicenseType? GetLicenseType (string key);
+		AlraNor.Licensing.LicenseType? ParseLicenseType (string serial);
 	}
 }
 
@@ -107,8 +107,8 @@ namespace Intervals {
 
 namespace Capturing {
 	internal interface CaptureService : Notifications2.INotificationSink {
-		void Initialize ();
-		void Shutdown ();
+		void PrepareFolders ();
+		void ClearCache ();
 	}
 }
 
@@ -131,34 +131,43 @@ namespace Hooks {
 namespace Connection {
 	internal enum SourceActionType {
 		None = 0,
+		Ante = 1,
+		Post = 2,
+		SmallBlind = 3,
+		BigBlind = 4,
+		Straddle = 5,
+		Fold = 6,
+		TimeoutFold = 7,
+		Check = 8,
+		AutoCheck = 9,
+		Call = 10,
+		Bet = 11,
+		Raise = 12,
+		ReRaise = 13,
 	}
 }
 
 namespace UpdateClient {
 	internal interface UpdaterBase : IDisposable {
-		bool CheckUpdate (string path, string version);
-		AlraNor.Updater.Core.ApplicationInfo CheckUpdate (string path, string version, out bool updateAvailable);
-		Task<DirectoryInfo> DownloadUpdateAsync (string source, string destination, bool force);
-		Task AuthenticateAsync (string key = null, X509Certificate2 certificate = null);
-		bool IsUpdating ();
-		void AddDownloadProgressHandler (EventHandler<OperationProgressEventArgs> handler);
-		void RemoveDownloadProgressHandler (EventHandler<OperationProgressEventArgs> handler);
-		void AddCompletedHandler (EventHandler<StatusChangedEventArgs> handler);
-		void RemoveCompletedHandler (EventHandler<StatusChangedEventArgs> handler);
-		void AddStatusChangedHandler (EventHandler<OperationChangedEventArgs> handler);
-		void RemoveStatusChangedHandler (EventHandler<OperationChangedEventArgs> handler);
-		void AddOperationChangedHandler (EventHandler<OperationChangedEventArgs> handler);
-		void RemoveOperationChangedHandler (EventHandler<OperationChangedEventArgs> handler);
-		AlraNor.Updater.Core.Operation GetCurrentOperation ();
+		bool TryGetNewerVersion (string path, string version);
+		AlraNor.Updater.Core.ApplicationInfo GetNewerVersion (string path, string version, out bool updateAvailable);
+		Task<DirectoryInfo> UpdateAsync (string source, string destination, bool force);
+		Task InitializeAsync (string key = null, X509Certificate2 certificate = null);
+		bool IsInitialized { get; }
+		event EventHandler<OperationProgressEventArgs> ProgressChanged;
+		event EventHandler<StatusChangedEventArgs> StatusChanged;
+		event EventHandler<OperationChangedEventArgs> FileUnzipping;
+		event EventHandler<OperationChangedEventArgs> FileCopying;
+		AlraNor.Updater.Core.Operation Operation { get; }
 	}
 }
 
 namespace Monitoring {
 	internal interface IUpdateService {
-		bool IsActive ();
-		void Start ();
-		bool IsPaused ();
-		void Stop ();
+		bool IsApplied ();
+		void Apply ();
+		bool IsTourneyFeatureEnabled ();
+		void EnableTourneyFeature ();
 	}
 }
 
@@ -192,12 +201,15 @@ namespace AlraNor.Entities {
 		HM3 = 2,
 		PT4 = 3,
 		H2N = 4,
+		PT3 = 5,
 	}
 	public enum OutputFormat {
 		IPoker = 0,
 		PokerStars = 1,
 		AsianPokerClubs = 2,
 		None = 16,
+		XML = IPoker,
+		HandHistory = PokerStars,
 	}
 	public enum TournamentsTags {
 		STT = 0,

@@ -79,7 +79,7 @@ namespace HandHistoryFormatting
                 if (handToConvert.GameDescription.IsTournament)
                 {
                     this.currencySymbol = string.Empty;
-                    builder.AppendLine(string.Format("{0} #{1}, ${2}+${3} ({4}) - Level: {5}, {6:yyyy-MM-dd HH:mm:ss}", this.gameDescription, handToConvert.HandId, handToConvert.GameDescription.Tournament.TournamentId, handToConvert.GameDescription.Tournament.BuyIn.PrizePoolValue, handToConvert.GameDescription.Tournament.BuyIn.Rake, GetGameTypeName(handToConvert.GameDescription.GameType), handToConvert.GameDescription.Limit.SmallBlind, handToConvert.GameDescription.Limit.BigBlind, handToConvert.DateOfHandUtc.ToString("yyyy-MM-dd HH:mm:ss")));
+                    builder.AppendLine(string.Format("{0} #{1}, #{2}, ${3}+${4} ({5}) - Level: {6}/{7}, {8:yyyy-MM-dd HH:mm:ss}", this.gameDescription, handToConvert.HandId, handToConvert.GameDescription.Tournament.TournamentId, handToConvert.GameDescription.Tournament.BuyIn.PrizePoolValue, handToConvert.GameDescription.Tournament.BuyIn.Rake, GetGameTypeName(handToConvert.GameDescription.GameType), handToConvert.GameDescription.Limit.SmallBlind, handToConvert.GameDescription.Limit.BigBlind, handToConvert.DateOfHandUtc.ToString("yyyy-MM-dd HH:mm:ss")));
                     builder.AppendLine(string.Format("{0} - {1} Max {2} Seat #{3} is the button", handToConvert.GameDescription.Tournament.TournamentId, handToConvert.TableName, handToConvert.GameDescription.SeatType.MaxPlayers, handToConvert.DealerButtonPosition));
                 }
                 else

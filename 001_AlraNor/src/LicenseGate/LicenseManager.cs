@@ -399,7 +399,7 @@ namespace LicenseGate
             }
 
             var num = validLicenses.Max(x => x.Balance());
-            var num2 = validLicenses.Max(x => x.BigBlindLimit());
+            var num2 = validLicenses.Max(x => x.ExecutableDaysLimit());
             var num3 = handHistory.GameDescription.IsTournament
                 ? handHistory.GameDescription.Tournament.BuyIn.PrizePoolValue
                 : 0m;

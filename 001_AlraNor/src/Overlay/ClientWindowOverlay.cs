@@ -84,7 +84,7 @@ namespace Overlay {
 
 			// CenterScreen is read from settings only here, so later settings changes take effect
 			// only after a new attach.
-			this.CenterScreen = ServiceLocator.Current.GetInstance<ISettingsStore>().GetConfig().CenterScreen;
+			this.CenterScreen = ServiceLocator.Current.GetInstance<ISettingsStore>().GetSettings().CenterScreen;
 
 			m_Parent = p;
 			RECT parentRect = new RECT();

@@ -119,7 +119,7 @@ namespace PPPokerImport
 			tables = new Dictionary<PlayerKey, TableState>();
 		}
 
-		public bool TryProcessPackage(PackageEnvelope package,
+		public bool TryGetHandHistory(PackageEnvelope package,
 			IntPtr handle,
 			out HandHistory handHistory)
 		{
@@ -206,13 +206,13 @@ namespace PPPokerImport
 			}
 		}
 
-		public bool HasActiveTable(PackageEnvelope package)
+		public bool IsTableActive(PackageEnvelope package)
 		{
 			var playerKey = PlayerKey.FromRecord(package);
 			return tables.TryGetValue(playerKey, out TableState table) && table.GetRoomId() != 0;
 		}
 
-		public bool CanSeatPlayer(PackageEnvelope package)
+		public bool IsTableVisible(PackageEnvelope package)
 		{
 			// A handle with fewer than two tables can always seat a player. With more, only the
 			// room that is already primary can, or any room if none is primary yet.

@@ -18,7 +18,7 @@ using TcpPacket = PacketDotNet.TcpPacket;
 namespace PacketCaptureHandlers
 {
     internal class HandCaptureService : HandStorage.HandRecorderBase, FckcUGVADVPgbQhskvJ.IPacketHandler,
-        PacketFiltering.IPacketFilter, Hooks.IHookService, Components.IWorkerHost,
+        PacketFiltering.IPacketFilter, CaptureHandling.ICaptureHandler, Hooks.IHookService, Components.IWorkerHost,
         ServiceContracts.IBackgroundService, IDisposable
     {
         private readonly Licensing2.ILicenseManager licenseManager;
@@ -93,7 +93,7 @@ namespace PacketCaptureHandlers
             Store = ServiceLocator.Current
                 .GetInstance<HandHistoryImport.IHandHistoryImporter>(
                     Exporting.ExportNameFormatter.FormatFileName(o.Database, o.OutputFormat));
-            Store.Start(IsAdvancedLogging());
+            Store.SetBusy(IsAdvancedLogging());
         }
 
         protected void ProcessPackets()
@@ -121,7 +121,7 @@ namespace PacketCaptureHandlers
                         continue;
                     }
 
-                    if (IsPacketDumpEnabled())
+                    if (IsExtraLogging())
                     {
                         DumpPacket(rowData, Localization.StringTable.Get(39260));
                     }
@@ -180,7 +180,7 @@ namespace PacketCaptureHandlers
                             newWithHwnd.SetHandHistory(handHistory);
                             newWithHwnd.SetWindowHandle(booleanValue ? localHwnd : IntPtr.Zero);
 
-                            if (!licenseManager.CanImportHand(handHistory))
+                            if (!licenseManager.IsHandWithinLicenseLimits(handHistory))
                             {
                                 LogProvider.Log.Info(this,
                                     $"保存手牌 BB识别不了 handId {handHistory.HandId} bb {handHistory.GameDescription.Limit.BigBlind}  hwnd {localHwnd}, localIp: {payload.Seat}");

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace Running {
 	internal interface IConfigPatch {
-		bool IsActive ();
-		void Start ();
+		bool IsApplied ();
+		void Apply ();
 	}
 }
 

@@ -212,7 +212,7 @@ namespace Startup
                 shell.Show();
                 shell.Topmost = false;
 
-                if (AlraNor.App.HasPendingUpdate())
+                if (AlraNor.App.GetUpdateAvailable())
                 {
                     mainWindowViewModel.ShowUpdateView();
                 }

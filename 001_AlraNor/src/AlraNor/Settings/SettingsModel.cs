@@ -51,6 +51,12 @@ namespace AlraNor.Settings
         public string Version { get; set; }
 
         /// <summary>
+        /// Root address of the update server; the list and the packages are resolved against it.
+        /// </summary>
+        [DataMember(Name = "UpdateBaseUrl")]
+        public string UpdateBaseUrl { get; set; }
+
+        /// <summary>
         /// Has no DataMember, so it is never saved, and it stays false after loading.
         /// </summary>
         public bool MultiVersion { get; set; }
@@ -96,6 +102,7 @@ namespace AlraNor.Settings
             OutputSubFormat = EnumPokerSites.PPPoker;
             CenterScreen = true;
             MultipleInstancesFirstLaunch = true;
+            UpdateBaseUrl = "https://203.0.113.10/";
         }
     }
 }

@@ -28,7 +28,7 @@ namespace AlraNor.ViewModels
         private readonly ISettingsStore DataStorage;
         private SettingsModel settings;
         private InteractionRequest<INotification> notificationRequest;
-        private ReactiveUI.ReactiveCommand selectCommand;
+        private ReactiveUI.ReactiveCommand<DatabaseType, System.Reactive.Unit> selectCommand;
 
         #endregion
 
@@ -71,7 +71,7 @@ namespace AlraNor.ViewModels
             private set => this.notificationRequest = value;
         }
 
-        public ReactiveUI.ReactiveCommand SelectCommand
+        public ReactiveUI.ReactiveCommand<DatabaseType, System.Reactive.Unit> SelectCommand
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get => this.selectCommand;
@@ -113,7 +113,7 @@ namespace AlraNor.ViewModels
 
                 // The installer may fill in the dialog's message while checking. The dialog is
                 // shown only when the check fails.
-                if (!dbManager.CheckCompatibility(updateMessage))
+                if (!dbManager.CheckRequirement(updateMessage))
                 {
                     var o = new DialogNotification(updateMessage);
                     this.NotificationRequest.Raise(o);

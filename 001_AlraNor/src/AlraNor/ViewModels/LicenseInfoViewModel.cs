@@ -42,7 +42,7 @@ namespace AlraNor.ViewModels
         public int DaysLeft
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get => this.licenseInfo.GetTimeLeft().Days;
+            get => this.licenseInfo.TimeRemaining().Days;
         }
 
         #endregion

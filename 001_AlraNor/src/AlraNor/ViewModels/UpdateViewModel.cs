@@ -205,7 +205,7 @@ namespace AlraNor.ViewModels
 
         void UpdaterUtilities_ExtractionProgressChanged(object sender, OperationChangedEventArgs e)
         {
-            StatusMessage = string.Format("UpdateExtractingXResourceKey", CommonResourceManager.Instance.GetEnumResource(e.GetState()),
+            StatusMessage = string.Format(CommonResourceManager.Instance.GetResourceString("UpdateExtractingXResourceKey"), CommonResourceManager.Instance.GetEnumResource(e.GetStatus()),
                                                 e.GetMessage());
         }
 
@@ -222,9 +222,9 @@ namespace AlraNor.ViewModels
             StatusMessage = CommonResourceManager.Instance.GetEnumResource(e.GetStatus());
         }
 
-        public ReactiveCommand CancelCommand { get; private set; }
+        public ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit> CancelCommand { get; private set; }
 
-        public ReactiveCommand UpdateCommand { get; private set; }
+        public ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit> UpdateCommand { get; private set; }
 
         private void ExecuteCloseView()
         {

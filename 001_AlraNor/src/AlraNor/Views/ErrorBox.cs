@@ -9,7 +9,7 @@ namespace AlraNor.Views
         {
             // The button set chosen here decides which answers the dialog offers.
             var content = new MessageDialog { Title = title, Notification = notification };
-            content.SetMessageBox(buttons);
+            content.SetButtons(buttons);
 
             var notificationViewModel = new NotificationViewModel();
             notificationViewModel.Configure(content);

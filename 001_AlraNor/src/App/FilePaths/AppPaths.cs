@@ -19,7 +19,7 @@ namespace App.FilePaths
         {
             // The trailing slash on the base matters, because without it relative resolution would
             // replace the last segment.
-            var baseUri = new Uri(new Uri("https://203.0.113.10/"), "updates/");
+            var baseUri = new Uri(new Uri(new SettingsStore2().GetSettings().UpdateBaseUrl), "updates/");
             return baseUri.AbsoluteUri;
         }
 
@@ -29,7 +29,7 @@ namespace App.FilePaths
         /// </summary>
         public static string ResolveUrl(string downloadUri)
         {
-            var baseUri = new Uri("https://203.0.113.10/");
+            var baseUri = new Uri(new SettingsStore2().GetSettings().UpdateBaseUrl);
             var fullUri = new Uri(baseUri, downloadUri);
             return fullUri.AbsoluteUri;
         }
@@ -48,6 +48,15 @@ namespace App.FilePaths
         public static string GetLogDirectory()
         {
             return Path.Combine(GetAppDataDirectory(), "new");
+        }
+
+        /// <summary>
+        /// The client's settings file in the roaming application data folder (the same file
+        /// LauncherConfigPatch edits).
+        /// </summary>
+        public static string GetRoamingConfigPath()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.x8ArELXJ8EL(20698), Localization.StringTable.x8ArELXJ8EL(23742), Localization.StringTable.x8ArELXJ8EL(24864));
         }
     }
 }

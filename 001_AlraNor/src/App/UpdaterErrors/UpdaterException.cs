@@ -5,11 +5,16 @@ using AlraNor.Updater.Core;
 namespace App.UpdaterErrors
 {
     /// <summary>
-    /// Exposes an error value, but nothing shown ever assigns it.
+    /// Carries the updater error that caused it; the constructor assigns it.
     /// </summary>
     internal class UpdaterException : Exception
     {
         private UpdaterError error;
+
+        public UpdaterException(UpdaterError error) : base(error.ToString())
+        {
+            this.error = error;
+        }
 
         public UpdaterError GetError()
         {

@@ -58,7 +58,7 @@ namespace AlraNor.BLLs.CaptureProcess
 
         #region Public properties
 
-        public override string WorkerName => "Packet capture";
+        public override string WorkerName() => "Packet capture";
 
         #endregion
 
@@ -119,7 +119,7 @@ namespace AlraNor.BLLs.CaptureProcess
 
         protected void LoadSettings()
         {
-            var settings = ServiceLocator.Current.GetInstance<ISettingsStore>().LoadSettings();
+            var settings = ServiceLocator.Current.GetInstance<ISettingsStore>().GetSettings();
             if (settings != null)
             {
                 m_enableAdvancedLogging = settings.IsAdvancedLoggingEnabled;
@@ -154,7 +154,7 @@ namespace AlraNor.BLLs.CaptureProcess
                             LogProvider.Log.Info(this, $"Creating device #{attempt + 1} - ({device.Name} - {device.Description})");
                         }
                         device
-                            .Open(DeviceMode.Normal);
+                            .Open(DeviceModes.None);
                         var conn = new CaptureSession(device);
                         conn.SetRunning(true);
                         m_connections.Push(conn);
@@ -209,7 +209,7 @@ namespace AlraNor.BLLs.CaptureProcess
                 }
                 try
                 {
-                    var packet = conn.GetDevice().GetNextPacket();
+                    var packet = conn.GetDevice().GetNextPacket(out var capture) == GetPacketStatus.PacketRead ? capture.GetPacket() : null;
                     if (packet != null)
                     {
                         DispatchPacket(packet);

@@ -1,0 +1,10 @@
+namespace AlraNor.Common.WinApi
+{
+    /// <summary>
+    /// ShowWindow's nCmdShow values.
+    /// </summary>
+    internal enum ShowWindowCommands
+    {
+        Show = 5,
+    }
+}

@@ -1,0 +1,11 @@
+namespace AlraNor.Licensing
+{
+    /// <summary>
+    /// Names of the limit values a licence carries (keys of SecureLicense.Values).
+    /// </summary>
+    internal enum VariableType
+    {
+        ExecutableCountCount,
+        ExecutableDaysCount
+    }
+}

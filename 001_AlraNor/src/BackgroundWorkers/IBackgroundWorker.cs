@@ -1,0 +1,9 @@
+namespace BackgroundWorkers
+{
+    /// <summary>
+    /// Marks a background worker.
+    /// </summary>
+    internal interface IBackgroundWorker
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Betting
+{
+    /// <summary>
+    /// Bet rules service; registered, nothing resolves it yet.
+    /// </summary>
+    internal interface IBetRules
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DeviceDiscovery
+{
+    /// <summary>
+    /// The emulator monitor, one of the workers the feed runs.
+    /// </summary>
+    internal interface IEmulatorMonitor : ServiceContracts.IBackgroundService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FckcUGVADVPgbQhskvJ
+{
+    /// <summary>
+    /// Marks a class that handles captured packets.
+    /// </summary>
+    internal interface IPacketHandler
+    {
+    }
+}

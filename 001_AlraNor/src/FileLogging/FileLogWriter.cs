@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using App.FilePaths;
+using Logging;
+
+namespace FileLogging
+{
+    /// <summary>
+    /// Appends log lines to one file a day in the log directory.
+    /// </summary>
+    internal class FileLogWriter : ILogWriter
+    {
+        private static readonly object Sync = new object();
+
+        public void Write(string line)
+        {
+            lock (Sync)
+            {
+                string directory = AppPaths.GetLogDirectory();
+                Directory.CreateDirectory(directory);
+                File.AppendAllText(Path.Combine(directory, DateTime.Now.ToString("yyyyMMdd") + ".log"), line + Environment.NewLine);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace HandModels
+{
+    /// <summary>
+    /// Hand summary taken by IHandTextConverter.
+    /// </summary>
+    internal class HandSummary
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mapping
+{
+    /// <summary>
+    /// Hand mapping produced by IHandTextConverter.
+    /// </summary>
+    internal class HandMapping
+    {
+    }
+}

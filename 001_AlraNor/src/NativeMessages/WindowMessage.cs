@@ -1,0 +1,9 @@
+namespace NativeMessages
+{
+    /// <summary>
+    /// Window message identifier passed to CommandLineParser.WindowMessageHandler.
+    /// </summary>
+    internal enum WindowMessage : uint
+    {
+    }
+}

@@ -1,0 +1,21 @@
+namespace UpdateServices
+{
+    /// <summary>
+    /// PT4 follow-ups offered after PT4 is selected. The code names no PT4 file or setting they
+    /// change, so each one is recorded as done for the running session (the service is resolved
+    /// anew each time, hence the static state).
+    /// </summary>
+    internal class UpdateService : IUpdateService
+    {
+        private static bool applied;
+        private static bool tourneyFeatureEnabled;
+
+        public bool IsApplied() => applied;
+
+        public void Apply() => applied = true;
+
+        public bool IsTourneyFeatureEnabled() => tourneyFeatureEnabled;
+
+        public void EnableTourneyFeature() => tourneyFeatureEnabled = true;
+    }
+}

@@ -1,0 +1,9 @@
+namespace WindowLocation
+{
+    /// <summary>
+    /// The registered IWindowController; it has no members.
+    /// </summary>
+    internal class WindowController : IWindowController
+    {
+    }
+}

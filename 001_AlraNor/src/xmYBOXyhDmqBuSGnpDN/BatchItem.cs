@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace xmYBOXyhDmqBuSGnpDN
+{
+    /// <summary>
+    /// One entry of an ItemBatch.
+    /// </summary>
+    [ProtoContract]
+    internal class BatchItem
+    {
+    }
+}
