@@ -13,7 +13,6 @@ namespace Overlay {
 		private bool m_IsEnabled;
 		private IntPtr m_OverlayHandle;
 		private bool m_IsDetected;
-		protected System.Windows.Interop.WindowInteropHelper windowHelper;
 		private bool m_IsShown;
 		private double m_AspectRatio;
 		private double m_CenteredAspectRatio;
