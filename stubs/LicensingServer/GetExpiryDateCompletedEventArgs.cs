@@ -1,3 +1,6 @@
+// Stand-in for the licence web service's generated proxy: the event arguments of one of its
+// asynchronous calls (type only; nothing raises them).
+
 using System;
 
 namespace AlraNor.Licensing

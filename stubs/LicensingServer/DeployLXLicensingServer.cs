@@ -1,3 +1,6 @@
+// Stand-in for the licence web service's client (DeployLXLicensingServer): the service is outside
+// this build, so every call fails as an unreachable web service does.
+
 using System;
 using System.Net;
 
