@@ -1,13 +1,31 @@
+using System;
 using System.IO;
 using App.SettingsStore;
 using AlraNor.Entities;
+using AlraNor.Settings;
+using AlraNor.ViewModels;
+using Microsoft.Practices.ServiceLocation;
+using SettingsStorage;
+using Unity;
 using Xunit;
 
 namespace AlraNor.Tests
 {
     [Collection("app")]
-    public class SettingsTests
+    public class SettingsTests : IDisposable
     {
+        private readonly AppFixture fixture;
+
+        public SettingsTests(AppFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        public void Dispose()
+        {
+            ServiceLocator.Current.GetInstance<ISettingsStore>().SaveSettings(new SettingsModel());
+        }
+
         [Fact]
         public void MissingFileGivesDefaultsAndSavedValuesSurviveANewStore()
         {
@@ -25,6 +43,55 @@ namespace AlraNor.Tests
             var read = new SettingsStore2().GetSettings();
             Assert.Equal(DatabaseType.PT4, read.Database);
             Assert.Equal("pp", read.PlayerIdPrefix);
+        }
+
+        [Fact]
+        public void TruncatedFileGivesDefaultsAndIsRewritten()
+        {
+            new SettingsStore2().SaveSettings(new SettingsModel { Database = DatabaseType.PT4, PlayerIdPrefix = "pp" });
+            string saved = File.ReadAllText("settings.xml");
+            File.WriteAllText("settings.xml", saved.Substring(0, saved.Length / 2));
+
+            var read = new SettingsStore2().GetSettings();
+
+            Assert.Equal(DatabaseType.DH, read.Database);
+            Assert.Equal(string.Empty, read.PlayerIdPrefix);
+            Assert.True(read.IsFirstLaunch);
+            Assert.Contains("</Settings>", File.ReadAllText("settings.xml"));
+        }
+
+        [Fact]
+        public void SettingsPopupSavesTheEditedOptionsAndCloses()
+        {
+            var viewModel = fixture.Container.Resolve<SettingsViewModel>();
+            int closed = 0;
+            viewModel.Closed += (s, e) => closed++;
+            viewModel.Configure(null);
+
+            viewModel.Settings.DisableWarnings = true;
+            viewModel.Settings.OutputFormat = OutputFormat.PokerStars;
+            viewModel.SaveCommand.Execute().Subscribe();
+
+            var read = new SettingsStore2().GetSettings();
+            Assert.True(read.DisableWarnings);
+            Assert.Equal(OutputFormat.PokerStars, read.OutputFormat);
+            Assert.Equal(1, closed);
+        }
+
+        [Fact]
+        public void CancelClosesThePopupAndSavesNothing()
+        {
+            var viewModel = fixture.Container.Resolve<SettingsViewModel>();
+            int closed = 0;
+            viewModel.Closed += (s, e) => closed++;
+            viewModel.Configure(null);
+
+            viewModel.Settings.DisableWarnings = true;
+            viewModel.CancelCommand.Execute().Subscribe();
+
+            Assert.False(ServiceLocator.Current.GetInstance<ISettingsStore>().GetSettings().DisableWarnings);
+            Assert.False(new SettingsStore2().GetSettings().DisableWarnings);
+            Assert.Equal(1, closed);
         }
     }
 }
