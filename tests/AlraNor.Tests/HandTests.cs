@@ -25,6 +25,7 @@ using RoundStartMessages;
 using SearchModels;
 using SettingsStorage;
 using ShowHandMessages;
+using ShowMyCardMessages;
 using Snapshots;
 using Unity;
 using UserInfoMessages;
@@ -192,7 +193,7 @@ namespace AlraNor.Tests
             {
                 yield return Frames.Frame(PackageType.ShowHandRSP, new ShowHandResponse
                 {
-                    Hands = new[] { new ShownHand { SeatId = 0, Card1 = 0x40E, Card2 = 0x10D }, new ShownHand { SeatId = 2, Card1 = 0x30C, Card2 = 0x20C } }
+                    Hands = new[] { new ShowMyCardBroadcast { SeatId = 0, Card1 = 0x40E, Card2 = 0x10D }, new ShowMyCardBroadcast { SeatId = 2, Card1 = 0x30C, Card2 = 0x20C } }
                 });
             }
 
