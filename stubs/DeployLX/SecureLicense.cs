@@ -13,24 +13,24 @@ namespace DeployLX.Licensing.v5
     {
         private readonly TimeMonitor timeMonitor;
 
-        internal SecureLicense(string serialNumber, bool isTrial, TimeSpan timeRemaining, bool isActivation = false, bool isActivated = false)
+        /// <summary>
+        /// A trial licence: whatever a test builds here never counts as a paid, activated licence.
+        /// </summary>
+        internal SecureLicense(string serialNumber, TimeSpan timeRemaining)
         {
             this.SerialNumber = serialNumber;
-            this.IsTrial = isTrial;
-            this.IsActivation = isActivation;
-            this.IsActivated = isActivated;
             this.Values = new Dictionary<string, string>();
             this.timeMonitor = new TimeMonitor(timeRemaining);
         }
 
         public string SerialNumber { get; }
 
-        public bool IsTrial { get; }
+        public bool IsTrial => true;
 
         /// <summary>Whether the licence needs an activation.</summary>
-        public bool IsActivation { get; }
+        public bool IsActivation => false;
 
-        public bool IsActivated { get; }
+        public bool IsActivated => false;
 
         /// <summary>The licence's named values (limits and the like).</summary>
         public Dictionary<string, string> Values { get; }

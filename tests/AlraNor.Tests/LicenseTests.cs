@@ -141,7 +141,7 @@ namespace AlraNor.Tests
         /// <summary>A licence the library marks as trial, so no info built over it is valid.</summary>
         private static SecureLicense Refused(string serial, int days = 0)
         {
-            return new SecureLicense(serial, true, TimeSpan.FromDays(days));
+            return new SecureLicense(serial, TimeSpan.FromDays(days));
         }
     }
 }

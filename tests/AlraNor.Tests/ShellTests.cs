@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using AlraNor.Entities;
 using AlraNor.Settings;
 using AlraNor.ViewModels;
+using CaptureHandling;
+using Observing;
 using Licensing2;
 using App.FilePaths;
 using Microsoft.Practices.ServiceLocation;
@@ -56,6 +58,24 @@ namespace AlraNor.Tests
 
             Assert.Equal(1, raised);
             Assert.False(store.GetSettings().IsFirstLaunch);
+        }
+
+        [Fact]
+        public void CaptureDoesNotStartWithoutAnActivatedLicence()
+        {
+            var feed = ServiceLocator.Current.GetInstance<IObservableFeed>();
+            feed.Filter<ICaptureHandler>();
+            try
+            {
+                new MainWindowViewModel().StartCapture();
+                // Stopping pauses only a feed that was started.
+                feed.Stop();
+                Assert.False(feed.IsPaused());
+            }
+            finally
+            {
+                feed.Reset();
+            }
         }
 
         [Fact]

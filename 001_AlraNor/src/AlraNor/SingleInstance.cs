@@ -11,7 +11,8 @@ namespace AlraNor
     /// <summary>
     /// Lets one instance run: the first takes a named mutex and listens on a named pipe; a later
     /// instance sends its command line there, and the first one hands it to
-    /// SignalExternalCommandLineArgs on its UI thread.
+    /// SignalExternalCommandLineArgs on its UI thread. A restarted instance (after an update) may
+    /// listen while the exiting one still does, so the pipe allows several listeners.
     /// </summary>
     public static class SingleInstance<TApplication> where TApplication : Application, ISingleInstanceApp
     {
@@ -56,7 +57,7 @@ namespace AlraNor
         {
             while (true)
             {
-                using (NamedPipeServerStream server = new NamedPipeServerStream(channelName, PipeDirection.In))
+                using (NamedPipeServerStream server = new NamedPipeServerStream(channelName, PipeDirection.In, NamedPipeServerStream.MaxAllowedServerInstances))
                 {
                     server.WaitForConnection();
                     string[] args = new StreamReader(server).ReadToEnd().Split('\n');

@@ -1,10 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using AlraNor.Common.Log;
 using AlraNor.Entities;
 using HandContexts;
 using HandHistoryFormatting;
-using Localization;
+using bQgApwrb9Ji1xw6jgCt;
 
 namespace OverlayTypes
 {
@@ -28,7 +29,7 @@ namespace OverlayTypes
                 var text = new HandHistoryFormatter().FormatHand(hand);
                 // Keyed like the iPoker snapshots: tournament id, else the cleaned table name.
                 var fileKey = hand.GameDescription.IsTournament ? hand.GameDescription.Tournament.TournamentId : hand.TableName;
-                var folder = Path.Combine(StringTable.GetString(18832), PokerSiteRecordInfo.GetPokerSiteRecordInfoDic()[EnumPokerSites.PPPoker].GetFileName());
+                var folder = IbitV6r6p1Yue0YncmH.sZcPJ8lKAi(EnumPokerSites.PPPoker).First().Item2.Path;
 
                 lock (FileLock)
                 {

@@ -247,6 +247,7 @@ namespace Startup
                 // Database selection runs before client patching.
                 mainWindowViewModel.CheckAndShowDBSelection();
                 mainWindowViewModel.CheckAndPatchClient();
+                mainWindowViewModel.StartCapture();
             }
             catch (Exception e)
             {

@@ -1,38 +1,15 @@
-// Stand-in for Prism.Events.PubSubEvent<TPayload> (Prism is not served): synchronous publish to the
-// subscribers.
-
-using System;
-using System.Collections.Generic;
+// Stand-in for Prism.Events.PubSubEvent<TPayload> (Prism is not served): the members the program
+// calls. No part of the program subscribes, so a publish reaches no one.
 
 namespace Prism.Events
 {
     /// <summary>
-    /// An event with a payload; Publish calls every subscriber on the publishing thread.
+    /// An event with a payload, published through the event aggregator.
     /// </summary>
     public class PubSubEvent<TPayload> : EventBase
     {
-        private readonly List<Action<TPayload>> subscribers = new List<Action<TPayload>>();
-
-        public void Subscribe(Action<TPayload> action)
-        {
-            lock (subscribers)
-            {
-                subscribers.Add(action);
-            }
-        }
-
         public void Publish(TPayload payload)
         {
-            Action<TPayload>[] current;
-            lock (subscribers)
-            {
-                current = subscribers.ToArray();
-            }
-
-            foreach (Action<TPayload> action in current)
-            {
-                action(payload);
-            }
         }
     }
 }

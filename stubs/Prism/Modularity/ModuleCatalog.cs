@@ -1,22 +1,15 @@
-// Stand-in for Prism.Modularity.ModuleCatalog (Prism is not served): a list of the modules added.
-
-using System.Collections.Generic;
+// Stand-in for Prism.Modularity.ModuleCatalog (Prism is not served): the program adds no module
+// (its only call passes null), so the catalog keeps nothing.
 
 namespace Prism.Modularity
 {
     /// <summary>
-    /// Keeps the modules added to it; a null module is ignored.
+    /// The bootstrapper's module catalog.
     /// </summary>
     public class ModuleCatalog : IModuleCatalog
     {
-        private readonly List<ModuleInfo> modules = new List<ModuleInfo>();
-
         public void AddModule(ModuleInfo moduleInfo)
         {
-            if (moduleInfo != null)
-            {
-                modules.Add(moduleInfo);
-            }
         }
     }
 }

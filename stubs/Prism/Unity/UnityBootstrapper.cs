@@ -46,11 +46,10 @@ namespace Prism.Unity
         }
 
         /// <summary>
-        /// Registers the module catalog and one shared event aggregator.
+        /// Registers one shared event aggregator.
         /// </summary>
         protected virtual void ConfigureContainer()
         {
-            Container.RegisterInstance(ModuleCatalog);
             Container.RegisterType(typeof(IEventAggregator), typeof(EventAggregator), null, new ContainerControlledLifetimeManager());
         }
 

@@ -17,8 +17,8 @@ namespace AlraNor.ViewModels
 {
     /// <summary>
     /// The main window's view model: licence text and flags, the startup checks, and the popups
-    /// (registration, update, database selection, settings) it raises for the window to show.
-    /// Creating it starts the capture feed's workers.
+    /// (registration, update, database selection, settings) it raises for the window to show, and
+    /// the start of the capture feed's workers.
     /// </summary>
     public class MainWindowViewModel : ViewModelBase
     {
@@ -38,7 +38,6 @@ namespace AlraNor.ViewModels
             SettingsRequest = new InteractionRequest<INotification>();
             ShowSettingsCommand = ReactiveCommand.Create(() => SettingsRequest.Raise(new NotificationRequest()));
             RefreshLicenseText();
-            ServiceLocator.Current.GetInstance<IObservableFeed>().Start();
         }
 
         public InteractionRequest<INotification> RegistrationNotificationRequest { get; }
@@ -100,6 +99,18 @@ namespace AlraNor.ViewModels
             settings.IsFirstLaunch = false;
             settingsStore.SaveSettings(settings);
             DBSelectionRequest.Raise(new NotificationRequest());
+        }
+
+        /// <summary>
+        /// Starts the capture feed's workers, once the window is up; without an activated licence
+        /// nothing is captured.
+        /// </summary>
+        public void StartCapture()
+        {
+            if (licenseManager.HasActivatedLicense())
+            {
+                ServiceLocator.Current.GetInstance<IObservableFeed>().Start();
+            }
         }
 
         /// <summary>

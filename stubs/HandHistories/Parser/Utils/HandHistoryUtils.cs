@@ -11,26 +11,16 @@ namespace HandHistories.Parser.Utils
     /// <summary>Works out a hand's all-ins, bets, uncalled bet, pot, sitting-out players and rake from its actions.</summary>
     public static class HandHistoryUtils
     {
-        private static readonly HashSet<HandActionType> AllInSourceTypes = new HashSet<HandActionType>
-        {
-            HandActionType.CALL,
-            HandActionType.BET,
-            HandActionType.RAISE
-        };
-
         /// <summary>
         /// Gives each all-in the type it had on its street: a call when it goes no higher than the
-        /// highest street total so far, a bet when nothing was bet yet, otherwise a raise. A call,
-        /// bet or raise that puts in the player's last chips becomes an all-in too.
+        /// highest street total so far, a bet when nothing was bet yet, otherwise a raise.
         /// </summary>
         public static void UpdateAllInActions(HandHistory hand)
         {
             var streetTotals = new Dictionary<string, decimal>();
-            var handTotals = new Dictionary<string, decimal>();
             var street = Street.Init;
-            for (var i = 0; i < hand.HandActions.Count; i++)
+            foreach (var action in hand.HandActions)
             {
-                var action = hand.HandActions[i];
                 if (action.Street != street)
                 {
                     streetTotals.Clear();
@@ -39,15 +29,9 @@ namespace HandHistories.Parser.Utils
                 if (!action.IsBlinds && !action.IsGameAction) continue;
                 var highest = streetTotals.Values.DefaultIfEmpty(0m).Max();
                 streetTotals.TryGetValue(action.PlayerName, out var streetTotal);
-                handTotals.TryGetValue(action.PlayerName, out var handTotal);
-                // Antes are dead money: they count against the stack, not in the street's bets.
+                // Antes are dead money: they do not count in the street's bets.
                 if (action.HandActionType != HandActionType.ANTE) streetTotals[action.PlayerName] = streetTotal += action.Amount;
-                handTotals[action.PlayerName] = handTotal += action.Amount;
-                var source = streetTotal <= highest ? HandActionType.CALL : highest == 0m ? HandActionType.BET : HandActionType.RAISE;
-                var player = hand.Players[action.PlayerName];
-                if (action is AllInAction allIn) allIn.SourceActionType = source;
-                else if (AllInSourceTypes.Contains(action.HandActionType) && player != null && handTotal >= player.StartingStack)
-                    hand.HandActions[i] = new AllInAction(action.PlayerName, action.Amount, action.Street, false, source, 0);
+                if (action is AllInAction allIn) allIn.SourceActionType = streetTotal <= highest ? HandActionType.CALL : highest == 0m ? HandActionType.BET : HandActionType.RAISE;
             }
         }
 
