@@ -4,7 +4,6 @@ using System.Linq;
 using AlraNor.Common.Log;
 using AlraNor.Common.Resources;
 using AlraNor.Entities;
-using App.FilePaths;
 using Exporting;
 using LogCleanup;
 using Xunit;
@@ -27,7 +26,7 @@ namespace AlraNor.Tests
         [Fact]
         public void LoggedErrorReachesTodaysLogFile()
         {
-            string file = Path.Combine(AppPaths.GetLogDirectory(), DateTime.Now.ToString("yyyyMMdd") + ".log");
+            string file = Path.Combine("Logs", DateTime.Now.ToString("yyyyMMdd") + ".log");
             bool existed = File.Exists(file);
             string marker = Guid.NewGuid().ToString("N");
             try
@@ -50,7 +49,7 @@ namespace AlraNor.Tests
         [Fact]
         public void CleanerDeletesLogsOlderThanThirtyDaysAndKeepsNewerOnes()
         {
-            string directory = AppPaths.GetLogDirectory();
+            string directory = "Logs";
             Directory.CreateDirectory(directory);
             string old = Path.Combine(directory, "alranor-test-old.log");
             string recent = Path.Combine(directory, "alranor-test-recent.log");

@@ -83,7 +83,7 @@ namespace AlraNor.Tests
             // Under Mono the Windows folder is "", so the installer cannot find the tracker's
             // folder; the exclusion store itself cannot be written on this platform.
             const string Logged = "ERROR ProcessExclusionChecks.ProcessExclusionRule - s24812";
-            string log = Path.Combine(AppPaths.GetLogDirectory(), DateTime.Now.ToString("yyyyMMdd") + ".log");
+            string log = Path.Combine("Logs", DateTime.Now.ToString("yyyyMMdd") + ".log");
             int before = File.Exists(log) ? Count(File.ReadAllText(log), Logged) : 0;
 
             Assert.True(this.Select(DatabaseType.H2N, DialogResult.No));

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Xml;
 using AlraNor.Entities;
 using AlraNor.Importers;
-using App.FilePaths;
 using HandContexts;
 using HandHistories.Objects.Actions;
 using HandHistories.Objects.Cards;
@@ -111,7 +110,7 @@ namespace AlraNor.Tests
             importer.Import(Hand(813, Game(null), (IntPtr)4242));
 
             Assert.Equal("811|813", string.Join("|", importer.Opened.Select(s => string.Join(" ", s.Hands.Select(d => (long)JObject.Parse(d.HandText)["HandId"])))));
-            string log = File.ReadAllText(Path.Combine(AppPaths.GetLogDirectory(), DateTime.Now.ToString("yyyyMMdd") + ".log"));
+            string log = File.ReadAllText(Path.Combine("Logs", DateTime.Now.ToString("yyyyMMdd") + ".log"));
             Assert.Contains("ERROR AlraNor.Tests.ImporterTests+Dh - s31400_812_", log);
         }
 

@@ -12,6 +12,7 @@ using System.Text;
 using System.Threading.Tasks;
 using App.FilePaths;
 using App.UpdaterErrors;
+using AlraNor.Common.Log;
 using AlraNor.Common.Resources;
 using AlraNor.Settings;
 using AlraNor.Updater.Core;
@@ -58,10 +59,13 @@ namespace AlraNor.Tests
         public async Task NewerVersionIsFoundWithReleaseNotesNewestFirstAndAnOlderOneIsNot()
         {
             server.Xml = List(App(guid, "0.9", Md5(Package)), App(guid, "99.1", Md5(Package), "a &amp;amp; b"), App(guid, "99.2", Md5(Package), "two"), App("other", "100.0", Md5(Package)));
+            string marker = Guid.NewGuid().ToString("N");
+            LogProvider.Log.Info(this, marker);
             using (var updater = new ApplicationUpdater(new UpdateRequest()))
             {
                 await updater.InitializeAsync(null, null);
                 var info = updater.GetNewerVersion(guid, program, out var found);
+                Assert.Contains(marker, File.ReadAllText(Path.Combine("Logs", DateTime.Now.ToString("yyyyMMdd") + ".log")));
                 Assert.True(found);
                 Assert.Equal(new[] { "99.2", "99.1" }, info.VersionsSinceLastUpdate.Select(v => v.Version));
 

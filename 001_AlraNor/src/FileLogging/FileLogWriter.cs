@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using App.FilePaths;
 using Logging;
 
 namespace FileLogging
@@ -16,7 +15,7 @@ namespace FileLogging
         {
             lock (Sync)
             {
-                string directory = AppPaths.GetLogDirectory();
+                string directory = "Logs";
                 Directory.CreateDirectory(directory);
                 File.AppendAllText(Path.Combine(directory, DateTime.Now.ToString("yyyyMMdd") + ".log"), line + Environment.NewLine);
             }

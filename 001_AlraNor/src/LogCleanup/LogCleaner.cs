@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using App.FilePaths;
 
 namespace LogCleanup
 {
@@ -16,7 +15,7 @@ namespace LogCleanup
 
         public static void CleanOldLogs()
         {
-            string directory = AppPaths.GetLogDirectory();
+            string directory = "Logs";
             if (!Directory.Exists(directory))
             {
                 return;

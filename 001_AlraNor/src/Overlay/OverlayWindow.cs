@@ -43,7 +43,7 @@ namespace Overlay
             {
                 // A failed creation is noted in the overlay's debug file in the log folder.
                 var error = Marshal.GetLastWin32Error();
-                File.AppendAllText(Path.Combine(AppPaths.GetLogDirectory(), debugFileName), $"{DateTime.Now:s} {title}: CreateWindowExW error {error}{Environment.NewLine}");
+                File.AppendAllText(Path.Combine("Logs", debugFileName), $"{DateTime.Now:s} {title}: CreateWindowExW error {error}{Environment.NewLine}");
             }
         }
 
