@@ -86,6 +86,22 @@ namespace AlraNor.Tests
             Assert.Null(feed.Fetch<ISession>());
         }
 
+        [Fact]
+        public void TwoQuickStartsRunTheWorkerOnceAndAFailedRunStops()
+        {
+            var worker = new CountingMonitor();
+            worker.Start();
+            worker.Start();
+            Assert.True(SpinWait.SpinUntil(() => worker.IsRunning && worker.Runs == 1, Bound));
+            worker.Stop();
+            Assert.True(SpinWait.SpinUntil(() => !worker.IsRunning, Bound));
+            Assert.Equal(1, worker.Runs);
+
+            worker.Fail = true;
+            worker.Start();
+            Assert.True(SpinWait.SpinUntil(() => worker.Runs == 2 && !worker.IsRunning, Bound));
+        }
+
         /// <summary>
         /// Keeps a recording hand capture in the shared feed, attaches it to a capture session as
         /// the program does, runs it for the body, then stops it and empties the feed.
@@ -126,6 +142,23 @@ namespace AlraNor.Tests
             transport.UpdateCalculatedValues();
             ip.UpdateCalculatedValues();
             return new RawCapture(LinkLayers.Ethernet, new PosixTimeval(DateTime.UtcNow), eth.Bytes);
+        }
+
+        private sealed class CountingMonitor : DeviceDiscovery.EmulatorMonitor
+        {
+            public int Runs;
+            public bool Fail;
+
+            protected override void OnRun()
+            {
+                Interlocked.Increment(ref Runs);
+                if (Fail)
+                {
+                    throw new InvalidOperationException("run failed");
+                }
+
+                base.OnRun();
+            }
         }
 
         private sealed class ExposedCapture : PacketCaptureService

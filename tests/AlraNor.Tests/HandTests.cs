@@ -26,6 +26,7 @@ using SearchModels;
 using SettingsStorage;
 using ShowHandMessages;
 using ShowMyCardMessages;
+using SitDownBroadcastMessages;
 using Snapshots;
 using Unity;
 using UserInfoMessages;
@@ -56,6 +57,7 @@ namespace AlraNor.Tests
         {
             var hand = Assert.Single(Convert(Converter(), Enter(Cash).Concat(Play(true, true))));
             Assert.Equal(Frames.Time, hand.DateOfHandUtc);
+            Assert.Equal(19480320040096543L, hand.HandId);
             Assert.Equal("1001/50/1 1002/20/3 1003/10/5", Join(hand.Players, p => $"{p.PlayerName}/{p.StartingStack}/{p.SeatNumber}"));
             Assert.Equal(5, hand.DealerButtonPosition);
             Assert.Equal(1m, hand.GameDescription.Limit.BigBlind);
@@ -76,6 +78,14 @@ namespace AlraNor.Tests
             var buyIn = hand.GameDescription.Tournament.BuyIn;
             Assert.Equal("7/1/2", $"{buyIn.PrizePoolValue}/{buyIn.Rake}/{buyIn.KnockoutValue}");
             Assert.Equal(40m, hand.TotalPot);
+        }
+
+        [Fact]
+        public void FailingQueuedSeatChangeKeepsItsHandAndIsNotRunAgain()
+        {
+            var sitDownWithoutUser = Frames.Frame(PackageType.SitDownBRC, new SitDownBroadcast { SeatId = 1 });
+            var frames = Enter(Cash).Concat(Play(true, true).Take(1)).Concat(new[] { sitDownWithoutUser }).Concat(Play(true, true).Skip(1));
+            Assert.Equal(2, Convert(Converter(), frames.Concat(Play(true, true))).Count);
         }
 
         [Fact]

@@ -60,15 +60,15 @@ namespace AlraNor.Tests
             Importer(DatabaseType.PT4, OutputFormat.PokerStars).Import(Hand(601, Game(null), IntPtr.Zero));
             var expected = new[]
             {
-                "Game #601, No Limit Hold'em/0.5 (1) - 2024-05-01 12:00:00", "ImpTable Max 6 Seat #5 is the button",
+                "Game #601, No Limit Hold'em (0.5/1) - 2024-05-01 12:00:00", "ImpTable Max 6 Seat #5 is the button",
                 "Seat 1: Ann ($100 in chips)", "Seat 3: Bob ($80 in chips)", "Seat 5: Cid ($50 in chips)",
                 "Ann: posts small blind $0.5", "Bob: posts big blind $1", "** Dealing Preflop **", "Dealt to Ann [Ah, Ks]",
                 "Cid: folds", "Ann: calls $0.5", "Bob: checks", "*** FLOP *** [2c, 7h, 9s]", "Ann: bets $2", "Bob: calls $2",
                 "*** TURN *** [2c, 7h, 9s] [Jd]", "Ann: checks", "Bob: checks", "*** RIVER *** [2c, 7h, 9s] [Jd] [3c]",
-                "Ann: bets $4", "Bob: calls $4", "** Summary **", "Ann:  folded with Ah, Ks]", "Bob:  folded with Qd, Qc]",
+                "Ann: bets $4", "Bob: calls $4", "** Showdown **", "Ann: shows [Ah, Ks]", "Bob: shows [Qd, Qc]",
                 "Ann collected $14 Pot", "** Summary **", "Total Pot($14) | Rake $0", "[2c, 7h, 9s, Jd, 3c]",
                 "Seat 1: Ann (small blind) showed [Ah, Ks] and won ($14)", "Seat 3: Bob (big blind) showed [Qd, Qc] and lost",
-                "Seat 5: Cid (button)  muckedbefore Flop (did not play the hand)", "", "",
+                "Seat 5: Cid (button) folded before Flop (did not play the hand)", "", "",
             };
             Assert.Equal(string.Join(Environment.NewLine, expected), File.ReadAllText(Path.Combine(TextFolder, "ImpTable.txt")));
         }
@@ -80,6 +80,25 @@ namespace AlraNor.Tests
             Importer(DatabaseType.PT4, OutputFormat.PokerStars).Import(Hand(602, Game(tournament), IntPtr.Zero));
             Assert.Equal(new[] { "Game #602, #T900, $9+$1 (No Limit Hold'em) - Level: 0.5/1, 2024-05-01 12:00:00", "T900 - ImpTable Max 6 Seat #5 is the button", "Seat 1: Ann (100 in chips)" },
                 File.ReadLines(Path.Combine(TextFolder, "T900.txt")).Take(3));
+        }
+
+        [Fact]
+        public void FormatterWritesEachRunsBoardThePotsAndTheOmahaNames()
+        {
+            var formatter = new HandHistoryFormatting.HandHistoryFormatter(false);
+            var hand = Hand(603, Game(null), IntPtr.Zero).GetHandHistory();
+            hand.HandActions.Add(new WinningsAction("p2", HandActionType.WINS, 4m, 1, 0));
+            hand.CommunityCardsMultipleRun = new[] { BoardCards.FromCards(Cards("Ac Ad Ah Kc Kd")) };
+            var text = formatter.FormatHand(hand);
+            Assert.Contains("Board [Ac, Ad, Ah] [Kc] [Kd]", text);
+            Assert.Contains("Total Pot($14 Main pot , $14 Side pot , $4) | Rake $0", text);
+
+            // A second run of the river alone keeps the first run's turn.
+            hand.CommunityCardsMultipleRun = new[] { BoardCards.FromCards(Cards("Kd")) };
+            Assert.Contains("Board [2c, 7h, 9s] [Jd] [Kd]", formatter.FormatHand(hand));
+
+            Assert.Equal("No Limit Omaha|No Limit Omaha|Pot Limit Omaha", string.Join("|",
+                new[] { GameType.NoLimitOmaha, GameType.NoLimitOmaha5P, GameType.PotLimitOmaha4P }.Select(HandHistoryFormatting.HandHistoryFormatter.GetGameTypeName)));
         }
 
         [Fact]
@@ -101,7 +120,7 @@ namespace AlraNor.Tests
         }
 
         [Fact]
-        public void DhServiceFailureIsLoggedAndTheNextImportOpensANewChannel()
+        public void DhServiceFailureIsLoggedAndTheNextCallOpensANewChannel()
         {
             var importer = new Dh();
             importer.Import(Hand(811, Game(null), (IntPtr)4242));
@@ -112,6 +131,10 @@ namespace AlraNor.Tests
             Assert.Equal("811|813", string.Join("|", importer.Opened.Select(s => string.Join(" ", s.Hands.Select(d => (long)JObject.Parse(d.HandText)["HandId"])))));
             string log = File.ReadAllText(Path.Combine("Logs", DateTime.Now.ToString("yyyyMMdd") + ".log"));
             Assert.Contains("ERROR AlraNor.Tests.ImporterTests+Dh - s31400_812_", log);
+
+            importer.Opened[1].Fail = true;
+            importer.ActivateWindows(new nint[] { 1, 2 });
+            Assert.Equal(new[] { 2 }, importer.Opened[2].Closed);
         }
 
         [Fact]
@@ -161,6 +184,7 @@ namespace AlraNor.Tests
         private sealed class Service : IDHImporterService
         {
             public readonly List<HandHistoryDto> Hands = new List<HandHistoryDto>();
+            public readonly List<int> Closed = new List<int>();
 
             public bool Fail { get; set; }
 
@@ -174,7 +198,15 @@ namespace AlraNor.Tests
                 Hands.Add(handHistory);
             }
 
-            public void CloseHUD(int windowHandle) => throw new NotSupportedException();
+            public void CloseHUD(int windowHandle)
+            {
+                if (Fail)
+                {
+                    throw new InvalidOperationException("pipe closed");
+                }
+
+                Closed.Add(windowHandle);
+            }
 
             public void ShowHUD(EnumPokerSites site, int windowHandle, string text) => throw new NotSupportedException();
         }

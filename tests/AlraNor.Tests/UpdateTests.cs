@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using App.FilePaths;
@@ -30,6 +31,9 @@ namespace AlraNor.Tests
     public class UpdateTests : IDisposable
     {
         private static readonly byte[] Package = Zip("AlraNor.exe", "new build");
+
+        // A self-signed certificate ("CN=AlraNor test") that signs nothing in the package.
+        private const string Signer = "MIICDDCCAXWgAwIBAgIUAVUcnGd0SUdfPDS4uXB0PWDxLgswDQYJKoZIhvcNAQELBQAwFzEVMBMGA1UEAwwMQWxyYU5vciB0ZXN0MCAXDTI2MTIxMzIyMzAwOVoYDzIxMjYxMTE5MjIzMDA5WjAXMRUwEwYDVQQDDAxBbHJhTm9yIHRlc3QwgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBALjXfEYrlUE4fXm2ZP8nPeGZwKvcPAsTX3mGesOC4peUvyRTKNLyRvhjTszVjG3x94wKIJ2n20zXaXd5vRlI0wJnswFrFop6M6+JUamogDNeVby1no5Ia400YIk+dF5gWLYQqFG6zXVca8vN7zyd3VqTToNGx21dNhD9CI+M2AI7AgMBAAGjUzBRMB0GA1UdDgQWBBRTkdxcMhUFNUCG+r6CejSRTd4ayzAfBgNVHSMEGDAWgBRTkdxcMhUFNUCG+r6CejSRTd4ayzAPBgNVHRMBAf8EBTADAQH/MA0GCSqGSIb3DQEBCwUAA4GBAEPZMW8c9ZclJaLFK84g7+hqeX+ZyLwCSwPgzK/cqG2QZkSeioF656K8+fUL0rAGkw7UhKeq69zTY6ssaaI3HlTlIC2U3bW5weqU0wsqW9w2LuoglI6v0VxflcjwcwimqeSv9tEX+evd2R9y6dq96g2vW8z70N90yN3FzACxJJR/";
         private readonly AppFixture fixture;
         private readonly UpdateServer server;
         private readonly string guid;
@@ -99,7 +103,7 @@ namespace AlraNor.Tests
         }
 
         [Fact]
-        public async Task WrongHashAndUnreachableServerFailWithTheirUpdaterErrors()
+        public async Task WrongHashUnsignedPackageAndUnreachableServerFailWithTheirUpdaterErrors()
         {
             server.Xml = List(App(guid, "99.0", "0123456789abcdef0123456789abcdef"));
             using (var updater = new ApplicationUpdater(new UpdateRequest()))
@@ -107,6 +111,14 @@ namespace AlraNor.Tests
                 await updater.InitializeAsync(null, null);
                 var e = await Assert.ThrowsAsync<UpdaterException>(() => updater.UpdateAsync(guid, program, true));
                 Assert.Equal(UpdaterError.InvalidHash, e.GetError());
+            }
+
+            server.Xml = List(App(guid, "99.0", Md5(Package)));
+            using (var updater = new ApplicationUpdater(new UpdateRequest()))
+            {
+                await updater.InitializeAsync(null, new X509Certificate2(Convert.FromBase64String(Signer)));
+                var e = await Assert.ThrowsAsync<UpdaterException>(() => updater.UpdateAsync(guid, program, true));
+                Assert.Equal(UpdaterError.VerifyingFailed, e.GetError());
             }
 
             SetBaseUrl("http://127.0.0.1:" + FreePort() + "/");

@@ -108,9 +108,12 @@ namespace AlraNor
             LogProvider.Log.Info(string.Format(Program.CodeBlock5(), Thread.CurrentThread.CurrentCulture));
             LogProvider.Log.Info(string.Format(Program.CodeBlock6(), Thread.CurrentThread.CurrentUICulture));
 
-            // Shutdown only requests an exit and returns, so the remaining startup steps still run
-            // after a failed check.
-            CheckPacketFilesCorupted();
+            // Shutdown only requests an exit and returns, so the remaining startup steps are
+            // skipped after a failed check.
+            if (!CheckPacketFilesCorupted())
+            {
+                return;
+            }
 
             ResourceRegistrator.Initialization();
 
@@ -137,7 +140,7 @@ namespace AlraNor
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CheckPacketFilesCorupted()
+        private bool CheckPacketFilesCorupted()
         {
             var packetDllPath = Program.CodeBlock8();
             var packetDllPath1 = Program.CodeBlock9();
@@ -157,9 +160,11 @@ namespace AlraNor
                     Current.Shutdown();
                     // Stops at the first failing file, so one error is logged and shutdown is
                     // requested once.
-                    break;
+                    return false;
                 }
             }
+
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -239,7 +244,8 @@ namespace AlraNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void App_OnExit(object sender, ExitEventArgs e)
         {
-            var processMonitor = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IObservableFeed>();
+            // After a failed start-up check the bootstrapper never ran and nothing is registered.
+            var processMonitor = CommonServiceLocator.ServiceLocator.IsLocationProviderSet ? Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IObservableFeed>() : null;
             // The feed's workers run while the main window is up; stopping them pauses the feed.
             processMonitor?.Stop();
             // Only a paused feed is reset on exit.

@@ -63,13 +63,14 @@ namespace AutoImportSetup
                 return null;
             }
 
-            // Any existing file at the backup path is deleted before the settings file is
-            // rewritten.
+            // Any existing file at the backup path is replaced by a copy of the settings file
+            // before that file is rewritten.
             string backupPath = settingsPath + Localization.StringTable.x8ArELXJ8EL(25806);
             if (File.Exists(backupPath))
             {
                 File.Delete(backupPath);
             }
+            File.Copy(settingsPath, backupPath);
 
             XmlDocument doc = new XmlDocument();
             // No resolver is set, so external entities or DTD references in the settings file are

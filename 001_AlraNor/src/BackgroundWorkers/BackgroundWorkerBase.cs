@@ -62,15 +62,15 @@ namespace BackgroundWorkers
 
         public virtual void Start()
         {
-            // A fresh source is made even when already running, so a later Stop cancels this new
-            // token rather than the one the running task was given.
+            // The running flag prevents a second run; it is set here, before the pool task
+            // begins, so a second quick Start returns and a later Stop cancels the running
+            // task's token. The task is not tied to the token, so a run that is stopped at once
+            // still reports that it stopped.
+            if (this.isRunning) return;
+            this.isRunning = true;
             this.cancellationSource = new CancellationTokenSource();
 
-            // Only the running flag prevents a second run; it is set on the pool thread, so two
-            // quick Starts can both pass this check.
-            if (this.isRunning) return;
-
-            LogProvider.Log.Info(this, Localization.StringTable.GetString(31058) + this.WorkerName() + Localization.StringTable.GetString(31082)); Task.Run(RunWorker, cancellationSource.Token);
+            LogProvider.Log.Info(this, Localization.StringTable.GetString(31058) + this.WorkerName() + Localization.StringTable.GetString(31082)); Task.Run(RunWorker);
         }
 
         public virtual void Stop()
@@ -89,9 +89,13 @@ namespace BackgroundWorkers
 
         private void RunWorker()
         {
-            // The flag is set here on the worker thread, not in Start, so IsRunning reads false
-            // until the task actually begins.
-            this.isRunning = true; this.OnRun();
+            // A run that throws still reports that it stopped, so a later Start runs again.
+            try { this.OnRun(); }
+            catch (Exception e)
+            {
+                LogProvider.Log.Error(this, this.WorkerName(), e);
+                if (this.isRunning) this.RaiseStopped();
+            }
         }
 
         #region IDisposable Support

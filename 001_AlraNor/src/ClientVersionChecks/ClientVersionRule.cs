@@ -45,7 +45,7 @@ namespace ClientVersionChecks {
       if (RegistryUtils.TryFindInUninstallRegistryByDisplayName(Localization.StringTable.x8ArELXJ8EL(20852), Localization.StringTable.x8ArELXJ8EL(23972), out displayVersion) && !string.IsNullOrEmpty(displayVersion) && Version.TryParse(displayVersion, out version)) {
         // A registry string with three parts, such as "1.6.3167", parses with Revision -1. It is
         // rebuilt as 1.6.1.3167 so its third number lands in the last field, as in MinimumVersion.
-        if (version.Revision <= 0)
+        if (version.Revision < 0)
           version = new Version(version.Major, version.Minor, 1, version.Build);
         return true;
       }

@@ -92,7 +92,7 @@ namespace HandHistoryFormatting
                     }
                     else
                     {
-                        builder.AppendLine(string.Format("{0} #{1}, {2}/{3} ({4}) - {5:yyyy-MM-dd HH:mm:ss}", this.gameDescription, handToConvert.HandId, GetGameTypeName(handToConvert.GameDescription.GameType), handToConvert.GameDescription.Limit.SmallBlind, handToConvert.GameDescription.Limit.BigBlind, handToConvert.DateOfHandUtc.ToString("yyyy-MM-dd HH:mm:ss")));
+                        builder.AppendLine(string.Format("{0} #{1}, {2} ({3}/{4}) - {5:yyyy-MM-dd HH:mm:ss}", this.gameDescription, handToConvert.HandId, GetGameTypeName(handToConvert.GameDescription.GameType), handToConvert.GameDescription.Limit.SmallBlind, handToConvert.GameDescription.Limit.BigBlind, handToConvert.DateOfHandUtc.ToString("yyyy-MM-dd HH:mm:ss")));
                     }
 
                     builder.AppendLine(string.Format("{0} Max {1} Seat #{2} is the button", handToConvert.TableName, handToConvert.GameDescription.SeatType.MaxPlayers, handToConvert.DealerButtonPosition));
@@ -192,11 +192,12 @@ namespace HandHistoryFormatting
                     // otherwise the first run's flop is reused.
                     for (var street = multipleRunStartStreet; street <= handToConvert.CommunityCards.Street; street++)
                     {
-                        var boardText = string.Join(", ", street == Street.Flop ? multipleRunBoard.Take(3).Select(x => x.ToString()) : handToConvert.CommunityCards.Take(3).Select(x => x.ToString()));
+                        var boardText = string.Join(", ", multipleRunStartStreet == Street.Flop ? multipleRunBoard.Take(3).Select(x => x.ToString()) : handToConvert.CommunityCards.Take(3).Select(x => x.ToString()));
 
                         // Indices into the second-run board depend on where it starts. From the
                         // flop, the turn is index 3 and the river index 4. From the turn, the turn
-                        // is index 0 and the river index 1.
+                        // is index 0 and the river index 1. From the river, the turn is the first
+                        // run's and the river is index 0.
                         var turnIndex = multipleRunStartStreet == Street.Flop ? 3 : 0;
 
                         if (street == Street.Flop)
@@ -212,12 +213,12 @@ namespace HandHistoryFormatting
                         if (street == Street.River)
                         {
                             var riverIndex = multipleRunStartStreet == Street.Turn ? 1 : multipleRunStartStreet == Street.Flop ? 4 : 0;
-                            builder.AppendLine(string.Format("Board [{0}] [{1}] [{2}]", boardText, multipleRunBoard[turnIndex], multipleRunBoard[riverIndex]));
+                            builder.AppendLine(string.Format("Board [{0}] [{1}] [{2}]", boardText, multipleRunStartStreet == Street.River ? handToConvert.CommunityCards[3] : multipleRunBoard[turnIndex], multipleRunBoard[riverIndex]));
                         }
                     }
                 }
 
-                builder.AppendLine("** Summary **");
+                builder.AppendLine("** Showdown **");
 
                 // ToDictionary throws if one player has two fold actions, so each player must fold
                 // at most once. That exception is wrapped by the catch below.
@@ -230,7 +231,7 @@ namespace HandHistoryFormatting
                 var showdownPlayers = (from player in orderedPlayers where !foldStreets.ContainsKey(player.PlayerName) select player).ToArray();
                 foreach (var showdownPlayer in showdownPlayers)
                 {
-                    var showdownText = showdownPlayers.Length > 1 ? showdownPlayer.hasHoleCards ? " folded with " + showdownPlayer.HoleCards.ToString(", ", 4) + "]" : " folded" : " mucked";
+                    var showdownText = showdownPlayers.Length > 1 ? showdownPlayer.hasHoleCards ? "shows [" + showdownPlayer.HoleCards.ToString(", ", 4) + "]" : "mucks" : "mucked";
                     builder.AppendLine(this.GetDisplayName(showdownPlayer) + ": " + showdownText);
                 }
 
@@ -287,7 +288,7 @@ namespace HandHistoryFormatting
                     }
                     else
                     {
-                        resultText = summaryPlayer.hasHoleCards ? "showed [" + summaryPlayer.HoleCards.ToString(", ", 4) + "] and won (" + this.FormatMoney(summaryPlayer.Win) + ")" : "lost";
+                        resultText = summaryPlayer.hasHoleCards ? "showed [" + summaryPlayer.HoleCards.ToString(", ", 4) + "] and won (" + this.FormatMoney(summaryPlayer.Win) + ")" : "collected (" + this.FormatMoney(summaryPlayer.Win) + ")";
                     }
 
                     builder.AppendLine(string.Format("Seat {0}: {1}{2} {3}", new object[]
@@ -353,7 +354,7 @@ namespace HandHistoryFormatting
                 foreach (var pot in pots)
                 {
                     var potName = potIndex == 0 ? " Main pot " : " Side pot " + (potCount > 2 ? string.Format(" {0}", potIndex) : string.Empty);
-                    builder.Append(potName + ", " + this.FormatMoney(pot.Sum(x => x.Amount)) + ")");
+                    builder.Append(potName + ", " + this.FormatMoney(pot.Sum(x => x.Amount)));
                     potIndex++;
                 }
             }
@@ -409,7 +410,7 @@ namespace HandHistoryFormatting
             var hasPlayed = this.currentHand.HandActions.Any(x => x.PlayerName == player.PlayerName && x.HandActionType != HandActionType.ANTE && x.Amount != 0);
 
             var streetText = street == Street.Preflop ? "before Flop" : string.Format("on the {0}", street);
-            return " mucked" + streetText + (hasPlayed ? string.Empty : " (did not play the hand)");
+            return "folded " + streetText + (hasPlayed ? string.Empty : " (did not play the hand)");
         }
 
         /// <summary>
@@ -551,11 +552,11 @@ namespace HandHistoryFormatting
 
         private const string NoLimitHoldemText = "No Limit Hold'em";
         private const string FixedLimitHoldemText = "Fixed Limit Hold'em";
-        private const string SpreadLimitHoldemText = "Fixed Limit Hold'em";
+        private const string SpreadLimitHoldemText = "Spread Limit Hold'em";
         private const string PotLimitHoldemText = "Pot Limit Hold'em";
         private const string PotLimitOmahaText = "Pot Limit Omaha";
         private const string FixedLimitOmahaText = "Fixed Limit Omaha";
-        private const string NoLimitOmahaText = "Pot Limit Omaha";
+        private const string NoLimitOmahaText = "No Limit Omaha";
 
         /// <summary>
         /// Game types missing from GameTypeNames throw instead of printing a default name.
@@ -626,13 +627,13 @@ namespace HandHistoryFormatting
                 GameType.FixedLimitEvHiLo3P, FixedLimitOmahaText
             },
             {
-                GameType.NoLimitOmaha4P, NoLimitHoldemText
+                GameType.NoLimitOmaha4P, NoLimitOmahaText
             },
             {
-                GameType.NoLimitOmaha5P, NoLimitHoldemText
+                GameType.NoLimitOmaha5P, NoLimitOmahaText
             },
             {
-                GameType.PotLimitOmaha4P, PotLimitHoldemText
+                GameType.PotLimitOmaha4P, PotLimitOmahaText
             },
             {
                 GameType.PotLimitOmahaEvPlo, PotLimitOmahaText

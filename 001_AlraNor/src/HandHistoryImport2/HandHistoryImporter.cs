@@ -67,14 +67,12 @@ namespace HandHistoryImport2
 
         public void ActivateWindows(nint[] windowHandles)
         {
-            // One channel is made for the whole batch; after a failure the field is null and later
-            // handles in the loop will throw on it.
-            this.EnsureChannel();
-
+            // After a failure the field is null, so each handle makes sure of a channel first.
             foreach (var handle in windowHandles)
             {
                 try
                 {
+                    this.EnsureChannel();
                     // This sends CloseHUD for each handle despite the method name.
                     this.importerService.CloseHUD(((IntPtr)handle).ToInt32());
                     LogProvider.Log.Info(this, string.Format(Localization.StringTable.GetString(31482), handle));

@@ -45,6 +45,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using TableStates;
 using TableUsers;
 using UserInfoMessages;
@@ -176,10 +178,16 @@ namespace PPPokerImport
 					// The hand is built before the queued actions run. Running them afterwards
 					// keeps seat changes out of the finished hand.
 					handHistory = BuildHandHistory(table);
-					table.GetPendingActions()
-						.ForEach(action => action());
-					table.GetPendingActions()
-						.Clear();
+					try
+					{
+						table.GetPendingActions()
+							.ForEach(action => action());
+					}
+					finally
+					{
+						table.GetPendingActions()
+							.Clear();
+					}
 					table.SetHandStarted(false);
 				}
 				// The table entry is removed here, but the local reference is still used by the
@@ -191,10 +199,16 @@ namespace PPPokerImport
 				// new hand begins with the current seats.
 				if (package.PackageType == PackageType.DealerInfoRSP)
 				{
-					table.GetPendingActions()
-						.ForEach(action => action());
-					table.GetPendingActions()
-						.Clear();
+					try
+					{
+						table.GetPendingActions()
+							.ForEach(action => action());
+					}
+					finally
+					{
+						table.GetPendingActions()
+							.Clear();
+					}
 					table.SetHandStarted(true);
 				}
 				return handHistory != null;
@@ -202,7 +216,8 @@ namespace PPPokerImport
 			catch (Exception ex)
 			{
 				LogProvider.Log.Error(this, $"error handling package, orderID:{table.GetOrderId()}, serverId:{table.GetHandle()}, tableId:{table.GetTableId()}", ex);
-				return false;
+				// A hand built before the failure is still handed on.
+				return handHistory != null;
 			}
 		}
 
@@ -469,10 +484,9 @@ namespace PPPokerImport
 			var id = Convert.ToInt64((date - baseDate).TotalSeconds);
 			id *= 100000000L;
 			var hashSource = parts[1] + parts[3];
-			// string.GetHashCode is not stable across processes or runtimes on every platform, so
-			// the same hand code can give different ids between runs. The cast to uint keeps the
-			// remainder non-negative, in 0..99,999,999.
-			id += (uint) hashSource.GetHashCode() % 100000000U;
+			// The first four bytes of the MD5 of the text give the same value in every run and on
+			// every runtime; the remainder is in 0..99,999,999.
+			id += BitConverter.ToUInt32(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(hashSource)), 0) % 100000000U;
 			int number;
 			if (!int.TryParse(parts[2], out number)) return false;
 			handId = id + number;

@@ -68,7 +68,7 @@ namespace PacketCaptureHandlers
             }
 
             packetQueue.Clear();
-            MessageSender.Start();
+            MessageSender?.Start();
             RaiseStopped();
         }
 

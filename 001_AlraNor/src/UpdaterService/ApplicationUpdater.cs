@@ -110,6 +110,11 @@ namespace UpdaterService
                 throw new UpdaterException(UpdaterError.InvalidHash);
             }
             var unpackedDir = await UnpackFile(file);
+            // With a certificate given, every unpacked program file must be signed with it.
+            if (applicationCertificate != null && !unpackedDir.GetFiles("*.exe", SearchOption.AllDirectories).Concat(unpackedDir.GetFiles("*.dll", SearchOption.AllDirectories)).All(IsSignedWithApplicationCertificate))
+            {
+                throw new UpdaterException(UpdaterError.VerifyingFailed);
+            }
 
             if (doNotMoveData)
             {
@@ -257,6 +262,19 @@ namespace UpdaterService
 
         }
 
+        private bool IsSignedWithApplicationCertificate(FileInfo file)
+        {
+            try
+            {
+                return X509Certificate.CreateFromSignedFile(file.FullName).GetCertHashString() == applicationCertificate.GetCertHashString();
+            }
+            catch (Exception)
+            {
+                // An unsigned or unreadable file has no signature to match.
+                return false;
+            }
+        }
+
         protected virtual Task<string> ComputeFileHashAsync(string file)
         {
             return Task.Run(()=> 
@@ -317,15 +335,15 @@ namespace UpdaterService
                                 throw new UpdaterException(UpdaterError.UnzippingFailed);
                             }
 
-                            var folder = entry.FullName.Remove(entry.FullName.IndexOf(entry.Name));
+                            var folder = entry.FullName.Remove(entry.FullName.LastIndexOf(entry.Name));
                             if (!string.IsNullOrWhiteSpace(folder))
                             {
                                 Directory.CreateDirectory(Path.Combine(tempDir.FullName, folder));
                             }
 
                             using (var streamFile = File.Create(unzipFile))
+                            using (var stream = entry.Open())
                             {
-                                var stream = entry.Open();
                                 int bytesRead;
                                 var totalBytesRead = 0;
                                 var data = new byte[4096];
@@ -378,7 +396,7 @@ namespace UpdaterService
             {
                 var tempDir = AppPaths.GetLogDirectory() + @"\";
                 var folder = file.FullName.Remove(file.FullName.IndexOf(tempDir), tempDir.Length);
-                var temp = folder.Remove(folder.IndexOf(file.Name));
+                var temp = folder.Remove(folder.LastIndexOf(file.Name));
                 if (!Directory.Exists(temp) && !string.IsNullOrWhiteSpace(temp))
                 {
                     Directory.CreateDirectory(temp);
