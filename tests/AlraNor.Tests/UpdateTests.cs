@@ -130,7 +130,7 @@ namespace AlraNor.Tests
         }
 
         [Fact]
-        public async Task UpdatePopupTellsOfNoNewerVersionAndOfAFailedDownload()
+        public async Task UpdatePopupTellsOfNoNewerVersionAFailedDownloadAndEachUnpackedFile()
         {
             var popup = fixture.Container.Resolve<UpdateViewModel>();
             popup.Configure(null);
@@ -141,6 +141,12 @@ namespace AlraNor.Tests
             server.Xml = List(App(guid, "99.0", Md5(Package), null, "missing.zip"));
             await RunUpdate(popup);
             Assert.Equal(CommonResourceManager.Instance.GetEnumResource(UpdaterError.DownloadingFailed), popup.StatusMessage);
+
+            var messages = new List<string>();
+            popup.PropertyChanged += (s, e) => messages.Add(popup.StatusMessage);
+            server.Xml = List(App(guid, "99.0", Md5(Package)));
+            await RunUpdate(popup);
+            Assert.Contains("Unzipping: AlraNor.exe", messages);
         }
 
         private static async Task RunUpdate(UpdateViewModel popup)
