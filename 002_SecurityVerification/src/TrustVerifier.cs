@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using T3SKHmfqYDmud4mXv1;
-using X43rQPSNIH6XA0FD2g;
-using zI1YHnPW4Gy1mRvxj9o;
+using WinTrust;
 
 namespace Security.Verification
 {
@@ -20,7 +18,7 @@ namespace Security.Verification
         public static bool VerifyFileTrust(string filePath, TrustResult expectedResult)
         {
             WinTrustFileInfo fileInfo = new WinTrustFileInfo(filePath);
-            Guid actionId = new Guid(Ykm2BvzZiAKsXOPPkF.VheEJ8H5Uc(72));
+            Guid actionId = new Guid(TrustStrings.GetString(72));
             // Callers can expect a specific failure code, not only success.
             return WinVerifyTrust(noUiWindowHandle, actionId, fileInfo) == expectedResult;
         }

@@ -45,7 +45,7 @@ using Unity;
 using UpdateServices;
 using WindowLocators;
 using Workers;
-using XApAuYpu7OHrcKemetC;
+using RecordFinding;
 using Xunit;
 using AlraNor.BLLs.CaptureProcess;
 using AlraNor.Entities;

@@ -31,7 +31,7 @@ using Snapshots;
 using Unity;
 using UserInfoMessages;
 using UserModels;
-using XApAuYpu7OHrcKemetC;
+using RecordFinding;
 using Xunit;
 
 namespace AlraNor.Tests

@@ -5,13 +5,11 @@ using System.Linq;
 using System.Reflection;
 using System.Xml;
 using ClientPaths;
-using KZr0ZEgQViN97F7d0aR;
 using PathLocations;
 using AlraNor.Common.Extensions;
 using AlraNor.Common.Log;
 using AlraNor.Common.Resources;
 using AlraNor.Entities;
-using xZqHJGrH0MhYYQDpxLt;
 
 namespace AutoImportSetup
 {
@@ -202,7 +200,7 @@ namespace AutoImportSetup
         {
             // Only the first site entry for PPPoker is used; if none exists, ppsSite is null and
             // reading Item2 throws.
-            var ppsSite = bQgApwrb9Ji1xw6jgCt.IbitV6r6p1Yue0YncmH.sZcPJ8lKAi(EnumPokerSites.PPPoker).FirstOrDefault();
+            var ppsSite = SiteFolders.SiteFolderLocator.GetSiteFolders(EnumPokerSites.PPPoker).FirstOrDefault();
             var defaultFolder = CreateDefaultFolder();
             ClientPath clientFolder = new ClientPath();
             // The client folder carries a length value of 33554432, which is 32 × 1024 × 1024; it

@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 using ProtoBuf;
-using xmYBOXyhDmqBuSGnpDN;
+using BatchItems;
 
 namespace Batches;
 

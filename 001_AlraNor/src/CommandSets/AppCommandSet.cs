@@ -2,7 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Commands;
-using Fcir5wpV5WydAk4SmE4;
+using UdpChannels;
 
 namespace CommandSets
 {

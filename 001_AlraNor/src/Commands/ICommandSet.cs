@@ -8,7 +8,7 @@ namespace Commands
         /// <summary>
         /// Takes the channel settings.
         /// </summary>
-        void Execute(Fcir5wpV5WydAk4SmE4.UdpChannelSettings settings);
+        void Execute(UdpChannels.UdpChannelSettings settings);
 
         /// <summary>
         /// Closes the open channel, if any; the next message opens it with the current settings.

@@ -1,23 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using bNJogy3i8Q9M9mgqTwY;
-using Fe9ZMSrXqk1m3O4tSkE;
+using Localization;
 using HandContexts;
 using HandHistories.Converters;
 using HandHistoryImport;
 using Microsoft.Practices.ServiceLocation;
 using Notifications2;
 using Overlay;
-using pFo3sT3Txsm35Aplw9y;
-using PncaoLrLedcuEjcfUBL;
+using WarningEvents;
+using WarningMessages;
 using AlraNor.Common.Linq;
 using AlraNor.Common.Log;
 using AlraNor.Common.Resources;
 using AlraNor.Common.WinApi;
 using AlraNor.Settings;
 using Prism.Events;
-using ujb8hUN3WW7jL1p16iw;
 using XmlSnapshotModels;
 
 namespace HandCapture
@@ -266,7 +264,7 @@ namespace HandCapture
 
         protected virtual ClientWindowOverlay CreateWindowEntry()
         {
-            return new ClientWindowOverlay(HandleSource.cKA7BnLw5J());
+            return new ClientWindowOverlay(HandleSource.GetDebugFileName());
         }
 
         private static void IntrnalCatchedMovedWindow(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,

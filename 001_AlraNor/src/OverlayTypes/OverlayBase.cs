@@ -5,7 +5,7 @@ using AlraNor.Common.Log;
 using AlraNor.Entities;
 using HandContexts;
 using HandHistoryFormatting;
-using bQgApwrb9Ji1xw6jgCt;
+using SiteFolders;
 
 namespace OverlayTypes
 {
@@ -29,7 +29,7 @@ namespace OverlayTypes
                 var text = new HandHistoryFormatter().FormatHand(hand);
                 // Keyed like the iPoker snapshots: tournament id, else the cleaned table name.
                 var fileKey = hand.GameDescription.IsTournament ? hand.GameDescription.Tournament.TournamentId : hand.TableName;
-                var folder = IbitV6r6p1Yue0YncmH.sZcPJ8lKAi(EnumPokerSites.PPPoker).First().Item2.Path;
+                var folder = SiteFolderLocator.GetSiteFolders(EnumPokerSites.PPPoker).First().Item2.Path;
 
                 lock (FileLock)
                 {

@@ -2,8 +2,8 @@ using System;
 using AlraNor.Common.Resources;
 using Microsoft.Practices.ServiceLocation;
 using OverlayTypes;
-using PncaoLrLedcuEjcfUBL;
-using pFo3sT3Txsm35Aplw9y;
+using WarningMessages;
+using WarningEvents;
 
 namespace Overlays
 {

@@ -2,7 +2,6 @@ using ActionMessages;
 using BlindStatusMessages;
 using CardModels;
 using ChangeTableMessages;
-using cshtKmSRZfOibaljaIh;
 using DealerInfoMessages;
 using EnterRoomMessages;
 using GameCodeExtensions;

@@ -17,7 +17,7 @@ using TcpPacket = PacketDotNet.TcpPacket;
 
 namespace PacketCaptureHandlers
 {
-    internal class HandCaptureService : HandStorage.HandRecorderBase, FckcUGVADVPgbQhskvJ.IPacketHandler,
+    internal class HandCaptureService : HandStorage.HandRecorderBase, PacketHandling.IPacketHandler,
         PacketFiltering.IPacketFilter, CaptureHandling.ICaptureHandler, Hooks.IHookService, Components.IWorkerHost,
         ServiceContracts.IBackgroundService, IDisposable
     {
@@ -45,8 +45,8 @@ namespace PacketCaptureHandlers
 
         public override bool Matches(TcpPacket a, IPPacket c)
         {
-            return pZjo64VTFmWtJkt6iXr.ClientPorts.Values.Contains(a.SourcePort) ||
-                   pZjo64VTFmWtJkt6iXr.ClientPorts.Values.Contains(a.DestinationPort);
+            return ClientConnections.ClientPorts.Values.Contains(a.SourcePort) ||
+                   ClientConnections.ClientPorts.Values.Contains(a.DestinationPort);
         }
 
         public override void Save(NetworkPackets.UdpPacket a)
@@ -74,7 +74,7 @@ namespace PacketCaptureHandlers
 
         protected virtual void ConfigureSender()
         {
-            var udpReader = new Fcir5wpV5WydAk4SmE4.UdpChannelSettings();
+            var udpReader = new UdpChannels.UdpChannelSettings();
             udpReader.SetHost(Localization.StringTable.Get(39138));
             udpReader.SetPort(Localization.StringTable.Get(39160));
             udpReader.SetRemoteHost(Localization.StringTable.Get(39180));
@@ -101,7 +101,7 @@ namespace PacketCaptureHandlers
             var windowLocator =
                 ServiceLocator.Current.GetInstance<ProcessHooks.WindowLocatorBase>();
             var recordFinder =
-                ServiceLocator.Current.GetInstance<XApAuYpu7OHrcKemetC.IRecordFinder<SearchModels.PackageEnvelope>>
+                ServiceLocator.Current.GetInstance<RecordFinding.IRecordFinder<SearchModels.PackageEnvelope>>
                     ();
             var handConverter = ServiceLocator.Current.GetInstance<PPPokerBase.HandConverterBase>();
             var processLauncher =
@@ -386,7 +386,7 @@ namespace PacketCaptureHandlers
         private class PacketRecord<TContent>
         {
             private PackageType kind;
-            private VRcY6CVE7cKgQx1xZ7U.PacketDirection direction;
+            private PacketDirections.PacketDirection direction;
             private int seat;
             private DateTime capturedAt;
             private long sequence;
@@ -405,7 +405,7 @@ namespace PacketCaptureHandlers
                 kind = a;
             }
 
-            public VRcY6CVE7cKgQx1xZ7U.PacketDirection Direction
+            public PacketDirections.PacketDirection Direction
             {
                 get { return direction; }
                 set { direction = value; }

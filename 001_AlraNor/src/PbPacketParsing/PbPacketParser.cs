@@ -4,7 +4,7 @@ using AlraNor.Importers.PPPoker.Model;
 using NetworkPackets;
 using ProtoBuf;
 using SearchModels;
-using XApAuYpu7OHrcKemetC;
+using RecordFinding;
 
 namespace PbPacketParsing
 {

@@ -1,7 +1,7 @@
 using System;
 using AlraNor.Importers.PPPoker.Model;
 using ProtoBuf;
-using VRcY6CVE7cKgQx1xZ7U;
+using PacketDirections;
 
 namespace SearchModels
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 
-using Fe9ZMSrXqk1m3O4tSkE;
 
 using AlraNor.Common.Extensions;
 using AlraNor.Common.Log;

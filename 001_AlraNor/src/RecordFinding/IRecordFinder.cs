@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace XApAuYpu7OHrcKemetC
+namespace RecordFinding
 {
     /// <summary>
     /// Finds the records a captured packet holds.

@@ -1,4 +1,4 @@
-namespace Fcir5wpV5WydAk4SmE4
+namespace UdpChannels
 {
     /// <summary>
     /// Settings of the UDP channel that packet messages are sent on: the local host and port it

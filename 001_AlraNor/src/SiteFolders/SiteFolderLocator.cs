@@ -4,18 +4,18 @@ using System.IO;
 using System.Linq;
 using ClientPaths;
 
-namespace bQgApwrb9Ji1xw6jgCt
+namespace SiteFolders
 {
     /// <summary>
     /// Hand folders per poker site.
     /// </summary>
-    internal static class IbitV6r6p1Yue0YncmH
+    internal static class SiteFolderLocator
     {
         /// <summary>
         /// The site's record infos, each with the full path of its folder: the per-site folder
         /// that XmlSnapshotStore.PrepareFolders creates.
         /// </summary>
-        public static IEnumerable<Tuple<PokerSiteRecordInfo, ClientPath>> sZcPJ8lKAi(EnumPokerSites site)
+        public static IEnumerable<Tuple<PokerSiteRecordInfo, ClientPath>> GetSiteFolders(EnumPokerSites site)
         {
             return PokerSiteRecordInfo.GetPokerSiteRecordInfoDic()
                 .Where(kv => kv.Key == site)

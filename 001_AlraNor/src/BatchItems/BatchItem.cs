@@ -1,6 +1,6 @@
 using ProtoBuf;
 
-namespace xmYBOXyhDmqBuSGnpDN
+namespace BatchItems
 {
     /// <summary>
     /// One entry of an ItemBatch.

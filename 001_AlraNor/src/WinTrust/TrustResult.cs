@@ -1,4 +1,4 @@
-namespace T3SKHmfqYDmud4mXv1
+namespace WinTrust
 {
     /// <summary>
     /// Result code of WinVerifyTrust; 0 means the file is trusted.

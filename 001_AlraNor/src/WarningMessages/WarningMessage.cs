@@ -1,6 +1,6 @@
 using System;
 
-namespace PncaoLrLedcuEjcfUBL
+namespace WarningMessages
 {
     /// <summary>
     /// A warning text and the table window it concerns.

@@ -1,7 +1,7 @@
-using PncaoLrLedcuEjcfUBL;
+using WarningMessages;
 using Prism.Events;
 
-namespace pFo3sT3Txsm35Aplw9y
+namespace WarningEvents
 {
     /// <summary>
     /// Published through the event aggregator when a warning is to be shown for a table window.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace pZjo64VTFmWtJkt6iXr
+namespace ClientConnections
 {
     /// <summary>
     /// The TCP ports of the poker client's connections; a packet from or to one of them is the

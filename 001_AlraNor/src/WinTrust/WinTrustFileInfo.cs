@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace X43rQPSNIH6XA0FD2g
+namespace WinTrust
 {
     /// <summary>
     /// WINTRUST_FILE_INFO: the file that WinVerifyTrust checks.

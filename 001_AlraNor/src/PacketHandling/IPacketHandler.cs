@@ -1,4 +1,4 @@
-namespace FckcUGVADVPgbQhskvJ
+namespace PacketHandling
 {
     /// <summary>
     /// Marks a class that handles captured packets.

@@ -1,4 +1,4 @@
-namespace VRcY6CVE7cKgQx1xZ7U
+namespace PacketDirections
 {
     /// <summary>
     /// Which way a package travelled: from the server to the client or from the client out.
