@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace Localization
 {
     /// <summary>
-    /// The hidden-string accessors. GetString, x8ArELXJ8EL and Get share one id space.
+    /// The hidden-string accessors. GetString and Get share one id space.
     /// </summary>
     internal static class StringTable
     {
@@ -34,11 +34,6 @@ namespace Localization
         public static string GetString(int id)
         {
             return Token("s" + id, FormatSlots.TryGetValue(id, out int slots) ? slots : 0);
-        }
-
-        public static string x8ArELXJ8EL(int id)
-        {
-            return GetString(id);
         }
 
         public static string Get(int id)

@@ -18,15 +18,15 @@ namespace AutoImportSetup
 
         #region Settings
 
-        protected virtual string FolderLineFormat => Localization.StringTable.x8ArELXJ8EL(26268);
+        protected virtual string FolderLineFormat => Localization.StringTable.GetString(26268);
 
-        protected virtual string TargetProcessName => Localization.StringTable.x8ArELXJ8EL(20698);
+        protected virtual string TargetProcessName => Localization.StringTable.GetString(20698);
 
-        protected virtual string NotRunningResourceKey => Localization.StringTable.x8ArELXJ8EL(26324);
+        protected virtual string NotRunningResourceKey => Localization.StringTable.GetString(26324);
 
-        protected virtual string LogPrefix => Localization.StringTable.x8ArELXJ8EL(20562);
+        protected virtual string LogPrefix => Localization.StringTable.GetString(20562);
 
-        protected virtual string FolderOption => Localization.StringTable.x8ArELXJ8EL(26392);
+        protected virtual string FolderOption => Localization.StringTable.GetString(26392);
 
         #endregion
 
@@ -50,20 +50,20 @@ namespace AutoImportSetup
 
         public virtual MessageDialog Install()
         {
-            LogProvider.Log.Info(this, Localization.StringTable.x8ArELXJ8EL(25648) + LogPrefix + Localization.StringTable.x8ArELXJ8EL(25670));
+            LogProvider.Log.Info(this, Localization.StringTable.GetString(25648) + LogPrefix + Localization.StringTable.GetString(25670));
 
             string settingsPath = GetSettingsFilePath();
             // A missing settings file means there is nothing to edit; the install returns null,
             // the same as on success, and only logs a warning.
             if (!File.Exists(settingsPath))
             {
-                LogProvider.Log.Warn(this, Localization.StringTable.x8ArELXJ8EL(25694) + settingsPath + Localization.StringTable.x8ArELXJ8EL(25736));
+                LogProvider.Log.Warn(this, Localization.StringTable.GetString(25694) + settingsPath + Localization.StringTable.GetString(25736));
                 return null;
             }
 
             // Any existing file at the backup path is replaced by a copy of the settings file
             // before that file is rewritten.
-            string backupPath = settingsPath + Localization.StringTable.x8ArELXJ8EL(25806);
+            string backupPath = settingsPath + Localization.StringTable.GetString(25806);
             if (File.Exists(backupPath))
             {
                 File.Delete(backupPath);
@@ -76,34 +76,34 @@ namespace AutoImportSetup
             doc.XmlResolver = null;
             doc.Load(settingsPath);
 
-            XmlNode autoImport = doc.SelectSingleNode(Localization.StringTable.x8ArELXJ8EL(25818));
+            XmlNode autoImport = doc.SelectSingleNode(Localization.StringTable.GetString(25818));
 
             if (autoImport == null)
             {
-                XmlNode options = doc.SelectSingleNode(Localization.StringTable.x8ArELXJ8EL(25934));
+                XmlNode options = doc.SelectSingleNode(Localization.StringTable.GetString(25934));
                 if (options == null)
                 {
-                    options = doc.CreateNode(XmlNodeType.Element, Localization.StringTable.x8ArELXJ8EL(25988), string.Empty);
-                    XmlAttribute optionAttr = doc.CreateAttribute(Localization.StringTable.x8ArELXJ8EL(26006));
-                    optionAttr.Value = Localization.StringTable.x8ArELXJ8EL(26018);
+                    options = doc.CreateNode(XmlNodeType.Element, Localization.StringTable.GetString(25988), string.Empty);
+                    XmlAttribute optionAttr = doc.CreateAttribute(Localization.StringTable.GetString(26006));
+                    optionAttr.Value = Localization.StringTable.GetString(26018);
                     options.Attributes.Append(optionAttr);
                     doc.DocumentElement.AppendChild(options);
                 }
 
-                autoImport = doc.CreateNode(XmlNodeType.Element, Localization.StringTable.x8ArELXJ8EL(25232), string.Empty);
-                XmlAttribute autoImportAttr = doc.CreateAttribute(Localization.StringTable.x8ArELXJ8EL(26006));
-                autoImportAttr.Value = Localization.StringTable.x8ArELXJ8EL(26034);
+                autoImport = doc.CreateNode(XmlNodeType.Element, Localization.StringTable.GetString(25232), string.Empty);
+                XmlAttribute autoImportAttr = doc.CreateAttribute(Localization.StringTable.GetString(26006));
+                autoImportAttr.Value = Localization.StringTable.GetString(26034);
                 autoImport.Attributes.Append(autoImportAttr);
                 // The new element goes first under the options node; when options already has no
                 // children, FirstChild is null and InsertBefore appends it.
                 options.InsertBefore(autoImport, options.FirstChild);
             }
 
-            XmlAttribute handHandlerFolderAttr = autoImport.Attributes[Localization.StringTable.x8ArELXJ8EL(25192)];
+            XmlAttribute handHandlerFolderAttr = autoImport.Attributes[Localization.StringTable.GetString(25192)];
 
             if (handHandlerFolderAttr == null)
             {
-                handHandlerFolderAttr = doc.CreateAttribute(Localization.StringTable.x8ArELXJ8EL(25192));
+                handHandlerFolderAttr = doc.CreateAttribute(Localization.StringTable.GetString(25192));
                 autoImport.Attributes.Append(handHandlerFolderAttr);
             }
 
@@ -133,12 +133,12 @@ namespace AutoImportSetup
             handHandlerFolder = handHandlerFolder.Length != 0 ? handHandlerFolder.Concat(valuesToBeAdded).ToArray() : valuesToBeAdded;
 
             //Turn it back into a concated string
-            handHandlerFolderAttr.Value = string.Join(Localization.StringTable.x8ArELXJ8EL(26072), handHandlerFolder);
+            handHandlerFolderAttr.Value = string.Join(Localization.StringTable.GetString(26072), handHandlerFolder);
 
-            XmlNode excludedFolder = doc.SelectSingleNode(Localization.StringTable.x8ArELXJ8EL(26078));
+            XmlNode excludedFolder = doc.SelectSingleNode(Localization.StringTable.GetString(26078));
             if (excludedFolder != null)
             {
-                XmlAttribute excludedFolderAttr = excludedFolder.Attributes[Localization.StringTable.x8ArELXJ8EL(25192)];
+                XmlAttribute excludedFolderAttr = excludedFolder.Attributes[Localization.StringTable.GetString(25192)];
                 if (excludedFolderAttr != null)
                 {
                     // Unlike the import list, an empty value here is not special-cased, so
@@ -153,12 +153,12 @@ namespace AutoImportSetup
                                                       select excludedFolderValue).ToArray();
 
                     excludedFolderAttrValues = excludedFolderAttrValues.Except(removeExcludedFolders).ToArray();
-                    excludedFolderAttr.Value = string.Join(Localization.StringTable.x8ArELXJ8EL(26072), excludedFolderAttrValues);
+                    excludedFolderAttr.Value = string.Join(Localization.StringTable.GetString(26072), excludedFolderAttrValues);
                 }
             }
 
             doc.Save(settingsPath);
-            LogProvider.Log.Info(this, LogPrefix + Localization.StringTable.x8ArELXJ8EL(26208));
+            LogProvider.Log.Info(this, LogPrefix + Localization.StringTable.GetString(26208));
             return null;
         }
 
@@ -192,7 +192,7 @@ namespace AutoImportSetup
             string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             ClientPath defaultFolder = new ClientPath();
             defaultFolder.SetLength(16L);
-            defaultFolder.Path = Path.Combine(path, Localization.StringTable.x8ArELXJ8EL(18802));
+            defaultFolder.Path = Path.Combine(path, Localization.StringTable.GetString(18802));
             return defaultFolder;
         }
 

@@ -20,10 +20,10 @@ namespace ClientVersionChecks {
       if (!TryGetInstalledVersion(out installedVersion))
         return true;
       if (installedVersion < MinimumVersion) {
-        dialog.Notification = string.Format(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(23840)), installedVersion, MinimumVersion);
+        dialog.Notification = string.Format(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.GetString(23840)), installedVersion, MinimumVersion);
         // The dialog action opens a link taken from resources, so the user can fetch a newer
         // client.
-        dialog.SetOkAction(() => BrowserHelper.OpenLinkInBrowser(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(49358))));
+        dialog.SetOkAction(() => BrowserHelper.OpenLinkInBrowser(CommonResourceManager.Instance.GetResourceString(Localization.StringTable.GetString(49358))));
         return false;
       }
       return true;
@@ -33,7 +33,7 @@ namespace ClientVersionChecks {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private bool TryGetInstalledVersion(out Version version) {
       version = null;
-      string executablePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), Localization.StringTable.x8ArELXJ8EL(20810), Localization.StringTable.x8ArELXJ8EL(20852), Localization.StringTable.x8ArELXJ8EL(23920));
+      string executablePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), Localization.StringTable.GetString(20810), Localization.StringTable.GetString(20852), Localization.StringTable.GetString(23920));
       string displayVersion;
       // The executable's file version is checked before the uninstall registry and takes priority
       // over it.
@@ -42,7 +42,7 @@ namespace ClientVersionChecks {
         version = new Version(versionInfo.FileMajorPart, versionInfo.FileMinorPart, versionInfo.FileBuildPart, versionInfo.FilePrivatePart);
         return true;
       }
-      if (RegistryUtils.TryFindInUninstallRegistryByDisplayName(Localization.StringTable.x8ArELXJ8EL(20852), Localization.StringTable.x8ArELXJ8EL(23972), out displayVersion) && !string.IsNullOrEmpty(displayVersion) && Version.TryParse(displayVersion, out version)) {
+      if (RegistryUtils.TryFindInUninstallRegistryByDisplayName(Localization.StringTable.GetString(20852), Localization.StringTable.GetString(23972), out displayVersion) && !string.IsNullOrEmpty(displayVersion) && Version.TryParse(displayVersion, out version)) {
         // A registry string with three parts, such as "1.6.3167", parses with Revision -1. It is
         // rebuilt as 1.6.1.3167 so its third number lands in the last field, as in MinimumVersion.
         if (version.Revision < 0)

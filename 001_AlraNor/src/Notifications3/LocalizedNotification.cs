@@ -47,7 +47,7 @@ namespace Notifications3
 		{
 			// The title is looked up once at construction, so a later language change does not
 			// update an existing notification.
-			Title = CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(14946));
+			Title = CommonResourceManager.Instance.GetResourceString(Localization.StringTable.GetString(14946));
 		}
 	}
 }

@@ -16,36 +16,36 @@ namespace ProcessExclusionChecks {
     public bool CheckRequirement(MessageDialog dialog) {
       // The other tracker must not be running while its settings file is rewritten here. This
       // check blocks until it is closed.
-      if (Utils.IsProcessRunning(Localization.StringTable.x8ArELXJ8EL(24004))) {
-        dialog.Notification = CommonResourceManager.Instance.GetResourceString(Localization.StringTable.x8ArELXJ8EL(24026));
+      if (Utils.IsProcessRunning(Localization.StringTable.GetString(24004))) {
+        dialog.Notification = CommonResourceManager.Instance.GetResourceString(Localization.StringTable.GetString(24026));
         return false;
       }
       return true;
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     public MessageDialog Install() {
-      LogProvider.Log.Info(this, Localization.StringTable.x8ArELXJ8EL(24094));
+      LogProvider.Log.Info(this, Localization.StringTable.GetString(24094));
       try {
         string appDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-        string executablePath = Path.Combine(appDirectory, Localization.StringTable.x8ArELXJ8EL(18802));
+        string executablePath = Path.Combine(appDirectory, Localization.StringTable.GetString(18802));
         // Looks first at a folder on the system drive root, then falls back to Program Files. If
         // neither exists, the catch below logs it.
-        string installDirectory = Path.Combine(GetSystemDriveRoot(), Localization.StringTable.x8ArELXJ8EL(24142), Localization.StringTable.x8ArELXJ8EL(24004));
+        string installDirectory = Path.Combine(GetSystemDriveRoot(), Localization.StringTable.GetString(24142), Localization.StringTable.GetString(24004));
         if (!Directory.Exists(installDirectory)) {
-          LogProvider.Log.Warn(this, Localization.StringTable.x8ArELXJ8EL(24172) + installDirectory);
-          installDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Localization.StringTable.x8ArELXJ8EL(24004));
+          LogProvider.Log.Warn(this, Localization.StringTable.GetString(24172) + installDirectory);
+          installDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Localization.StringTable.GetString(24004));
           if (!Directory.Exists(installDirectory))
-            throw new DirectoryNotFoundException(Localization.StringTable.x8ArELXJ8EL(24240) + installDirectory);
+            throw new DirectoryNotFoundException(Localization.StringTable.GetString(24240) + installDirectory);
         }
-        string settingsDirectory = Path.Combine(installDirectory, Localization.StringTable.x8ArELXJ8EL(23742));
+        string settingsDirectory = Path.Combine(installDirectory, Localization.StringTable.GetString(23742));
         if (!Directory.Exists(settingsDirectory)) {
-          LogProvider.Log.Warn(this, Localization.StringTable.x8ArELXJ8EL(24292) + settingsDirectory);
+          LogProvider.Log.Warn(this, Localization.StringTable.GetString(24292) + settingsDirectory);
           // An empty settings folder is created so that a fresh settings file can be written into
           // it.
           Directory.CreateDirectory(settingsDirectory);
-          LogProvider.Log.Warn(this, Localization.StringTable.x8ArELXJ8EL(24346) + settingsDirectory);
+          LogProvider.Log.Warn(this, Localization.StringTable.GetString(24346) + settingsDirectory);
         }
-        string settingsFile = Path.Combine(settingsDirectory, Localization.StringTable.x8ArELXJ8EL(24396));
+        string settingsFile = Path.Combine(settingsDirectory, Localization.StringTable.GetString(24396));
         ExclusionStore store;
         byte[] data;
         if (File.Exists(settingsFile)) {
@@ -53,17 +53,17 @@ namespace ProcessExclusionChecks {
           // A file that fails to deserialize is left untouched rather than overwritten, which
           // keeps the user's other settings intact.
           if (!data.TryDeserialize(out store)) {
-            LogProvider.Log.Warn(this, Localization.StringTable.x8ArELXJ8EL(24426) + settingsFile + Localization.StringTable.x8ArELXJ8EL(24488));
+            LogProvider.Log.Warn(this, Localization.StringTable.GetString(24426) + settingsFile + Localization.StringTable.GetString(24488));
             return null;
           }
           // The comparison ignores case, so an entry with different casing from an earlier run is
           // not added a second time.
           if (store.ExcludedProcesses.Any(x => x.Equals(executablePath, StringComparison.OrdinalIgnoreCase))) {
-            LogProvider.Log.Info(this, Localization.StringTable.x8ArELXJ8EL(24544) + executablePath);
+            LogProvider.Log.Info(this, Localization.StringTable.GetString(24544) + executablePath);
             return null;
           }
         } else {
-          LogProvider.Log.Warn(this, Localization.StringTable.x8ArELXJ8EL(24426) + settingsFile + Localization.StringTable.x8ArELXJ8EL(24628));
+          LogProvider.Log.Warn(this, Localization.StringTable.GetString(24426) + settingsFile + Localization.StringTable.GetString(24628));
           // A new store starts with the constructor defaults: Enabled true and empty collections.
           store = new ExclusionStore();
         }
@@ -75,9 +75,9 @@ namespace ProcessExclusionChecks {
           data = stream.ToArray();
         }
         File.WriteAllBytes(settingsFile, data);
-        LogProvider.Log.Info(this, Localization.StringTable.x8ArELXJ8EL(24678) + executablePath + Localization.StringTable.x8ArELXJ8EL(24766));
+        LogProvider.Log.Info(this, Localization.StringTable.GetString(24678) + executablePath + Localization.StringTable.GetString(24766));
       } catch (Exception ex) {
-        LogProvider.Log.Error(this, Localization.StringTable.x8ArELXJ8EL(24812), ex);
+        LogProvider.Log.Error(this, Localization.StringTable.GetString(24812), ex);
       }
       return null;
     }
@@ -110,7 +110,7 @@ namespace ProcessExclusionChecks {
       [MethodImpl(MethodImplOptions.NoInlining)]
       public ExclusionStore() {
         ExcludedProcesses = new List<string>();
-        DataPath = Path.Combine(GetSystemDriveRoot(), Localization.StringTable.x8ArELXJ8EL(49416));
+        DataPath = Path.Combine(GetSystemDriveRoot(), Localization.StringTable.GetString(49416));
         Enabled = true;
         LastSeenByRoom = new Dictionary<PokerRoom, DateTime>();
       }
@@ -128,10 +128,10 @@ namespace ProcessExclusionChecks {
       public string Account;
       [MethodImpl(MethodImplOptions.NoInlining)]
       public ConnectionSettings() {
-        Host = Localization.StringTable.x8ArELXJ8EL(49456);
-        Scheme = Localization.StringTable.x8ArELXJ8EL(49478);
+        Host = Localization.StringTable.GetString(49456);
+        Scheme = Localization.StringTable.GetString(49478);
         Port = 5432;
-        Account = Localization.StringTable.x8ArELXJ8EL(49498);
+        Account = Localization.StringTable.GetString(49498);
       }
     }
 

@@ -56,7 +56,7 @@ namespace App.FilePaths
         /// </summary>
         public static string GetRoamingConfigPath()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.x8ArELXJ8EL(20698), Localization.StringTable.x8ArELXJ8EL(23742), Localization.StringTable.x8ArELXJ8EL(24864));
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.GetString(20698), Localization.StringTable.GetString(23742), Localization.StringTable.GetString(24864));
         }
     }
 }
