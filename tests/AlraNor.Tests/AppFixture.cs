@@ -72,7 +72,7 @@ namespace AlraNor.Tests
 
             IUnityContainer c = Container = new UnityContainer();
             c.RegisterType<IEventAggregator, EventAggregator>(new ContainerControlledLifetimeManager());
-            c.RegisterType<ISettingsStore, SettingsStore2>(new ContainerControlledLifetimeManager());
+            c.RegisterType<ISettingsStore, XmlSettingsStore>(new ContainerControlledLifetimeManager());
             c.RegisterType<ILicenseManager, LicenseManager>(new ContainerControlledLifetimeManager());
             c.RegisterType<IObservableFeed, ObservableFeed>(new ContainerControlledLifetimeManager());
             c.RegisterType<CaptureService, XmlSnapshotStore>();
@@ -88,7 +88,7 @@ namespace AlraNor.Tests
             c.RegisterType<ICommandSet, AppCommandSet>();
             foreach (OutputFormat format in new[] { OutputFormat.IPoker, OutputFormat.AsianPokerClubs, OutputFormat.PokerStars })
             {
-                c.RegisterType<IHandHistoryImporter, HandHistoryImport2.HandHistoryImporter>(Name(DatabaseType.DH, format));
+                c.RegisterType<IHandHistoryImporter, DHImport.HandHistoryImporter>(Name(DatabaseType.DH, format));
             }
 
             c.RegisterType<IHandHistoryImporter, HandCapture.HandHistoryImporter>(Name(DatabaseType.HM2, OutputFormat.IPoker));

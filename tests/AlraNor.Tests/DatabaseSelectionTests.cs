@@ -113,7 +113,7 @@ namespace AlraNor.Tests
             var dialog = Assert.Single(this.dialogs);
             Assert.Equal(MessageBoxButtons.OKCancel, dialog.GetButtons());
             Assert.Equal("s23840_0.0.0.0_1.6.6.3167", dialog.Notification);
-            Assert.Equal(DatabaseType.PT4, new SettingsStore2().GetSettings().Database);
+            Assert.Equal(DatabaseType.PT4, new XmlSettingsStore().GetSettings().Database);
         }
 
         [Fact]
@@ -155,7 +155,7 @@ namespace AlraNor.Tests
 
         private static void AssertSaved(DatabaseType database, OutputFormat format)
         {
-            var saved = new SettingsStore2().GetSettings();
+            var saved = new XmlSettingsStore().GetSettings();
             Assert.Equal(database, saved.Database);
             Assert.Equal(format, saved.OutputFormat);
         }

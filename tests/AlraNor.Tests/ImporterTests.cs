@@ -25,7 +25,7 @@ namespace AlraNor.Tests
     {
         private static readonly string IpokerFile = Path.Combine("s18802", "s18868_ImpTable_s18886");
         private static readonly string TextFolder = Path.Combine("s18832", "PPPoker");
-        private static readonly FieldInfo Channel = typeof(HandHistoryImport2.HandHistoryImporter).GetField("importerService", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo Channel = typeof(DHImport.HandHistoryImporter).GetField("importerService", BindingFlags.Instance | BindingFlags.NonPublic);
 
         public void Dispose()
         {
@@ -212,7 +212,7 @@ namespace AlraNor.Tests
         }
 
         // Mono has no client for the named-pipe binding: each channel opened is a recording service.
-        private sealed class Dh : HandHistoryImport2.HandHistoryImporter
+        private sealed class Dh : DHImport.HandHistoryImporter
         {
             public readonly List<Service> Opened = new List<Service>();
 

@@ -30,7 +30,7 @@ namespace AlraNor.Tests
         public void MissingFileGivesDefaultsAndSavedValuesSurviveANewStore()
         {
             File.Delete("settings.xml");
-            var store = new SettingsStore2();
+            var store = new XmlSettingsStore();
             Assert.True(File.Exists("settings.xml"));
             var settings = store.GetSettings();
             Assert.True(settings.IsFirstLaunch);
@@ -40,7 +40,7 @@ namespace AlraNor.Tests
             settings.PlayerIdPrefix = "pp";
             store.SaveSettings(settings);
 
-            var read = new SettingsStore2().GetSettings();
+            var read = new XmlSettingsStore().GetSettings();
             Assert.Equal(DatabaseType.PT4, read.Database);
             Assert.Equal("pp", read.PlayerIdPrefix);
         }
@@ -48,11 +48,11 @@ namespace AlraNor.Tests
         [Fact]
         public void TruncatedFileGivesDefaultsAndIsRewritten()
         {
-            new SettingsStore2().SaveSettings(new SettingsModel { Database = DatabaseType.PT4, PlayerIdPrefix = "pp" });
+            new XmlSettingsStore().SaveSettings(new SettingsModel { Database = DatabaseType.PT4, PlayerIdPrefix = "pp" });
             string saved = File.ReadAllText("settings.xml");
             File.WriteAllText("settings.xml", saved.Substring(0, saved.Length / 2));
 
-            var read = new SettingsStore2().GetSettings();
+            var read = new XmlSettingsStore().GetSettings();
 
             Assert.Equal(DatabaseType.DH, read.Database);
             Assert.Equal(string.Empty, read.PlayerIdPrefix);
@@ -72,7 +72,7 @@ namespace AlraNor.Tests
             viewModel.Settings.OutputFormat = OutputFormat.PokerStars;
             viewModel.SaveCommand.Execute().Subscribe();
 
-            var read = new SettingsStore2().GetSettings();
+            var read = new XmlSettingsStore().GetSettings();
             Assert.True(read.DisableWarnings);
             Assert.Equal(OutputFormat.PokerStars, read.OutputFormat);
             Assert.Equal(1, closed);
@@ -90,7 +90,7 @@ namespace AlraNor.Tests
             viewModel.CancelCommand.Execute().Subscribe();
 
             Assert.False(ServiceLocator.Current.GetInstance<ISettingsStore>().GetSettings().DisableWarnings);
-            Assert.False(new SettingsStore2().GetSettings().DisableWarnings);
+            Assert.False(new XmlSettingsStore().GetSettings().DisableWarnings);
             Assert.Equal(1, closed);
         }
     }

@@ -170,7 +170,7 @@ namespace AlraNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool UpdateSettings()
         {
-            var settingsService = new SettingsStore2();
+            var settingsService = new XmlSettingsStore();
             var settings = settingsService.GetSettings();
             // The stored version always reflects the build that last started.
             settings.Version = Version.ToString();

@@ -6,7 +6,7 @@ using HandContexts;
 using HandHistories.Converters;
 using HandHistoryImport;
 using Microsoft.Practices.ServiceLocation;
-using Notifications2;
+using Notifications;
 using Overlay;
 using WarningEvents;
 using WarningMessages;

@@ -66,7 +66,7 @@ namespace Installation {
 	}
 }
 
-namespace Views2 {
+namespace AlraNor.Views {
 	internal static class ViewNames {
 		public const string SettingsPopupView = "SettingsPopupView";
 		public const string RegistrationPopupView = "RegistrationPopupView";
@@ -106,7 +106,7 @@ namespace Intervals {
 }
 
 namespace Capturing {
-	internal interface CaptureService : Notifications2.INotificationSink {
+	internal interface CaptureService : Notifications.INotificationSink {
 		void PrepareFolders ();
 		void ClearCache ();
 	}

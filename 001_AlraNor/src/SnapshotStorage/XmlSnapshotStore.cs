@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using Localization;
-using Notifications2;
+using Notifications;
 using AlraNor.Common.Log;
 using AlraNor.Entities;
 using XmlSnapshotModels;

@@ -108,7 +108,7 @@ namespace Startup
         {
             base.ConfigureContainer();
 
-            Container.RegisterType<ISettingsStore, SettingsStore2>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<ISettingsStore, XmlSettingsStore>(new ContainerControlledLifetimeManager());
             Container.RegisterType<ILicenseManager, LicenseManager>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IWindowController, WindowController>(new ContainerControlledLifetimeManager());
             // Must be a singleton. ConfigureFeeds wires one feed instance, and other resolvers
@@ -133,9 +133,9 @@ namespace Startup
 
             // Importers are keyed by the name ExportNameFormatter gives each database/format pair.
             // Every pair that can be chosen needs a registration, or resolving it by name fails.
-            Container.RegisterType<IHandHistoryImporter, HandHistoryImport2.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.DH, OutputFormat.IPoker));
-            Container.RegisterType<IHandHistoryImporter, HandHistoryImport2.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.DH, OutputFormat.AsianPokerClubs));
-            Container.RegisterType<IHandHistoryImporter, HandHistoryImport2.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.DH, OutputFormat.PokerStars));
+            Container.RegisterType<IHandHistoryImporter, DHImport.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.DH, OutputFormat.IPoker));
+            Container.RegisterType<IHandHistoryImporter, DHImport.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.DH, OutputFormat.AsianPokerClubs));
+            Container.RegisterType<IHandHistoryImporter, DHImport.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.DH, OutputFormat.PokerStars));
             Container.RegisterType<IHandHistoryImporter, HandCapture.HandHistoryImporter>(ExportNameFormatter.FormatFileName(DatabaseType.HM2, OutputFormat.IPoker));
             Container.RegisterType<IHandHistoryImporter, OverlayBase>(ExportNameFormatter.FormatFileName(DatabaseType.HM2, OutputFormat.AsianPokerClubs));
             Container.RegisterType<IHandHistoryImporter, OverlayBase>(ExportNameFormatter.FormatFileName(DatabaseType.HM2, OutputFormat.PokerStars));

@@ -8,7 +8,6 @@ using AlraNor.Settings;
 using Licensing2;
 using Microsoft.Practices.ServiceLocation;
 using Notifications;
-using Notifications4;
 using Observing;
 using Prism.Interactivity.InteractionRequest;
 using ReactiveUI;

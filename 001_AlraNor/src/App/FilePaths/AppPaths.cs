@@ -19,7 +19,7 @@ namespace App.FilePaths
         {
             // The trailing slash on the base matters, because without it relative resolution would
             // replace the last segment.
-            var baseUri = new Uri(new Uri(new SettingsStore2().GetSettings().UpdateBaseUrl), "updates/");
+            var baseUri = new Uri(new Uri(new XmlSettingsStore().GetSettings().UpdateBaseUrl), "updates/");
             return baseUri.AbsoluteUri;
         }
 
@@ -29,7 +29,7 @@ namespace App.FilePaths
         /// </summary>
         public static string ResolveUrl(string downloadUri)
         {
-            var baseUri = new Uri(new SettingsStore2().GetSettings().UpdateBaseUrl);
+            var baseUri = new Uri(new XmlSettingsStore().GetSettings().UpdateBaseUrl);
             var fullUri = new Uri(baseUri, downloadUri);
             return fullUri.AbsoluteUri;
         }

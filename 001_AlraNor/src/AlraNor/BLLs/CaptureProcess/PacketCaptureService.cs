@@ -237,8 +237,8 @@ namespace AlraNor.BLLs.CaptureProcess
         protected void DispatchPacket(RawCapture rawCapture)
         {
             var packet = Packet.ParsePacket(rawCapture.LinkLayerType, rawCapture.Data);
-            var tcpPacket = PacketExtensions2.ExtractPacket<TcpPacket>(packet);
-            var ipPacket = PacketExtensions2.ExtractPacket<IPPacket>(packet);
+            var tcpPacket = PacketExtractor.ExtractPacket<TcpPacket>(packet);
+            var ipPacket = PacketExtractor.ExtractPacket<IPPacket>(packet);
 
             if (tcpPacket == null || ipPacket == null)
             {

@@ -2,7 +2,7 @@ using AlraNor.Common.Resources;
 using Prism.Interactivity.InteractionRequest;
 using System.Runtime.CompilerServices;
 
-namespace Notifications3
+namespace Notifications
 {
 	/// <summary>
 	/// Prism dialog notification; Title starts as a localized string, Content starts null until a

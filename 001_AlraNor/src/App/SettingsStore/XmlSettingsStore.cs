@@ -12,7 +12,7 @@ using AlraNor.Settings;
 
 namespace App.SettingsStore
 {
-    internal class SettingsStore2 : ISettingsStore
+    internal class XmlSettingsStore : ISettingsStore
     {
         /// <summary>
         /// Static, so every instance shares a single lock over the same file.
@@ -21,7 +21,7 @@ namespace App.SettingsStore
 
         private SettingsModel settings;
        
-        public SettingsStore2()
+        public XmlSettingsStore()
         {
             Init();
         }

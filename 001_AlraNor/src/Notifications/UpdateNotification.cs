@@ -2,7 +2,7 @@ using Prism.Interactivity.InteractionRequest;
 using AlraNor.Common.Resources;
 using AlraNor.Updater.Core;
 
-namespace Notifications4
+namespace Notifications
 {
     #region UpdateNotification
 

@@ -5,7 +5,7 @@ namespace PacketExtensions
     /// <summary>
     /// Helpers for PacketDotNet packets.
     /// </summary>
-    internal static class PacketExtensions2
+    internal static class PacketExtractor
     {
         /// <summary>
         /// Returns the packet of type T in the packet or its payloads, or null if there is none.

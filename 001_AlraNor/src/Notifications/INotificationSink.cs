@@ -1,6 +1,6 @@
 using XmlSnapshotModels;
 
-namespace Notifications2
+namespace Notifications
 {
     /// <summary>
     /// Receives the iPoker XML snapshot of each hand for storage.

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 
-namespace Startup2
+namespace Startup
 {
     internal class Launcher
     {

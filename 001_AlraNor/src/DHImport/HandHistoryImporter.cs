@@ -8,7 +8,7 @@ using AlraNor.Entities;
 using AlraNor.Importers;
 using HandHistoryImport;
 
-namespace HandHistoryImport2
+namespace DHImport
 {
     internal class HandHistoryImporter : IHandHistoryImporter
     {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using ProtoBuf;
 
-namespace Records2;
+namespace Records;
 
 /// <summary>
 /// Tags 1 to 3 identify the fields on the wire, so renumbering or reusing one breaks reading data
