@@ -1,5 +1,5 @@
-// Namespaces that first-commit files import but that hold none of the types those files use. They
-// are declared here, empty, so the using directives resolve.
+// Namespaces that the program's files import but that hold none of the types those files use.
+// They are declared here, empty, so the using directives resolve.
 
 namespace AlraNor.Common.Wpf.Windows { }
 namespace Backup { }

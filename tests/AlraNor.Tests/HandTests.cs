@@ -256,7 +256,7 @@ namespace AlraNor.Tests
 
             public void Import(HandContext handHistoryData) => Hands.Enqueue(handHistoryData);
 
-            public void ActivateWindows(IntPtr[] windowHandles)
+            public void ReleaseWindows(IntPtr[] windowHandles)
             {
             }
 

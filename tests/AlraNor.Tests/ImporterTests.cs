@@ -133,7 +133,7 @@ namespace AlraNor.Tests
             Assert.Contains("ERROR AlraNor.Tests.ImporterTests+Dh - s31400_812_", log);
 
             importer.Opened[1].Fail = true;
-            importer.ActivateWindows(new nint[] { 1, 2 });
+            importer.ReleaseWindows(new nint[] { 1, 2 });
             Assert.Equal(new[] { 2 }, importer.Opened[2].Closed);
         }
 

@@ -14,7 +14,7 @@ namespace BackgroundWorkers
     {
         protected bool isRunning;
         protected CancellationTokenSource cancellationSource;
-        protected Lazy<ISettingsStore> services;
+        protected Lazy<ISettingsStore> settingsStore;
 
         private EventHandler stopped;
 
@@ -24,9 +24,9 @@ namespace BackgroundWorkers
 
         protected abstract void OnRun();
 
-        protected ISettingsStore GetAppServices() => this.services.Value;
-        protected bool IsAdvancedLogging() => this.GetAppServices().GetSettings()?.IsAdvancedLoggingEnabled ?? false;
-        protected bool IsExtraLogging() => this.GetAppServices().GetSettings()?.IsExtraLoggingEnabled ?? false;
+        protected ISettingsStore GetSettingsStore() => this.settingsStore.Value;
+        protected bool IsAdvancedLogging() => this.GetSettingsStore().GetSettings()?.IsAdvancedLoggingEnabled ?? false;
+        protected bool IsExtraLogging() => this.GetSettingsStore().GetSettings()?.IsExtraLoggingEnabled ?? false;
 
         /// <summary>
         /// Lock-free add: retries the compare-exchange until no other thread has swapped the
@@ -128,7 +128,7 @@ namespace BackgroundWorkers
         /// Settings are resolved on first use, so the service locator need not be configured when
         /// the worker is constructed.
         /// </summary>
-        protected BackgroundWorkerBase() { this.services = new Lazy<ISettingsStore>(() => ServiceLocator.Current.GetInstance<ISettingsStore>()); }
+        protected BackgroundWorkerBase() { this.settingsStore = new Lazy<ISettingsStore>(() => ServiceLocator.Current.GetInstance<ISettingsStore>()); }
         #endregion
     }
 }

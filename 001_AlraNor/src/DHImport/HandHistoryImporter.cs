@@ -36,7 +36,7 @@ namespace DHImport
                 HandHistoryDto dto = new HandHistoryDto
                 {
                     PokerSite = EnumPokerSites.PPPoker,
-                    WindowHandle = ((IntPtr)handHistoryData.GetWindowHandle()).ToInt32(),
+                    WindowHandle = handHistoryData.GetWindowHandle().ToInt32(),
                     HandText = handText,
                     Session = GetSessionId(handHistoryData),
                 };
@@ -65,7 +65,7 @@ namespace DHImport
             }
         }
 
-        public void ActivateWindows(nint[] windowHandles)
+        public void ReleaseWindows(nint[] windowHandles)
         {
             // After a failure the field is null, so each handle makes sure of a channel first.
             foreach (var handle in windowHandles)
@@ -73,7 +73,6 @@ namespace DHImport
                 try
                 {
                     this.EnsureChannel();
-                    // This sends CloseHUD for each handle despite the method name.
                     this.importerService.CloseHUD(((IntPtr)handle).ToInt32());
                     LogProvider.Log.Info(this, string.Format(Localization.StringTable.GetString(31482), handle));
                 }

@@ -51,8 +51,8 @@ namespace HandCapture
         /// native WinEvent hooks still call into them; a delegate built inline per call could be
         /// collected and leave the hook calling freed memory.
         /// </summary>
-        private static readonly WinApi.WinEventDelegate LocationChangeDelegate = IntrnalCatchedMovedWindow;
-        private static readonly WinApi.WinEventDelegate CloseObjectDelegate = IntrnalCatchedClosedWindow;
+        private static readonly WinApi.WinEventDelegate LocationChangeDelegate = OnWindowLocationChanged;
+        private static readonly WinApi.WinEventDelegate CloseObjectDelegate = OnWindowDestroyed;
 
         public HandHistoryImporter()
         {
@@ -93,9 +93,9 @@ namespace HandCapture
 
                 TrackWindow(handHistoryData.GetWindowHandle(), title);
 
-                var convertanble = CreateMessage(handHistoryData);
+                var snapshot = CreateMessage(handHistoryData);
 
-                Queue().Receive(convertanble);
+                Queue().Receive(snapshot);
             }
             catch (Exception ex)
             {
@@ -106,9 +106,9 @@ namespace HandCapture
             }
         }
 
-        public virtual void ActivateWindows(IntPtr[] _existingWindows)
+        public virtual void ReleaseWindows(IntPtr[] windowHandles)
         {
-            _existingWindows.ForEach(UnCatchActiveWindow);
+            windowHandles.ForEach(UnCatchActiveWindow);
         }
 
         public virtual void PostText(string title, IntPtr pokerWindowIntPtr)
@@ -134,7 +134,7 @@ namespace HandCapture
             {
                 // Hooks are removed before the overlays are closed so no move or destroy callback
                 // arrives for an overlay that is being torn down.
-                FreeMemory();
+                UnhookAll();
 
                 OnUiThread(() =>
                 {
@@ -155,17 +155,17 @@ namespace HandCapture
             var ipokerConvertor = new IpokerConverter();
             var ipokerHand = ipokerConvertor.Convert(handHistoryData.GetHandHistory());
 
-            var convertanble = new XmlSnapshot();
+            var snapshot = new XmlSnapshot();
 
-            convertanble.PlayerId = handHistoryData.GetHandHistory().HandId.ToString();
-            convertanble.Document = ipokerHand.ToHandHistoryXmlDocument();
+            snapshot.PlayerId = handHistoryData.GetHandHistory().HandId.ToString();
+            snapshot.Document = ipokerHand.ToHandHistoryXmlDocument();
             // Tournament hands are keyed by tournament id and cash hands by the cleaned table
             // name, so hands from one tournament share a key across tables.
-            convertanble.FileKey = handHistoryData.GetHandHistory().GameDescription.IsTournament
+            snapshot.FileKey = handHistoryData.GetHandHistory().GameDescription.IsTournament
                 ? handHistoryData.GetHandHistory().GameDescription.Tournament.TournamentId
                 : handHistoryData.GetHandHistory().TableName;
 
-            return convertanble;
+            return snapshot;
         }
 
         protected virtual void TrackWindow(IntPtr pokerWindowHandle, string title)
@@ -267,7 +267,7 @@ namespace HandCapture
             return new ClientWindowOverlay(HandleSource.GetDebugFileName());
         }
 
-        private static void IntrnalCatchedMovedWindow(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,
+        private static void OnWindowLocationChanged(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,
             int idChild, uint dwEventThread, uint dwmsEventTime)
         {
             // Only events for the window object itself (id 0, no child) are handled; moves of
@@ -295,7 +295,7 @@ namespace HandCapture
             }
         }
 
-        private static void IntrnalCatchedClosedWindow(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,
+        private static void OnWindowDestroyed(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject,
             int idChild, uint dwEventThread, uint dwmsEventTime)
         {
             // Destroy events also fire for child objects; only a top-level object destroy with id
@@ -330,7 +330,7 @@ namespace HandCapture
         }
 
         /// <summary>
-        /// Runs the action on the UI thread. Kept apart so Import, Cancel and ActivateWindows name no
+        /// Runs the action on the UI thread. Kept apart so Import, Cancel and ReleaseWindows name no
         /// WPF type and still compile where WPF is absent.
         /// </summary>
         private static void OnUiThread(Action action)
@@ -341,71 +341,71 @@ namespace HandCapture
         #region win-hook
         private void SetupMovingCatcher(IntPtr hwnd)
         {
-            var threadId = new uint();
-            WinApi.GetWindowThreadProcessId(hwnd, ref threadId);
+            var processId = new uint();
+            WinApi.GetWindowThreadProcessId(hwnd, ref processId);
 
-            // A zero thread id means the handle could not be resolved, so no hook is installed;
+            // A zero process id means the handle could not be resolved, so no hook is installed;
             // the overlay is still created by the caller.
-            if (threadId == 0)
+            if (processId == 0)
             {
                 return;
             }
 
 
-            // Hooks are per thread, not per window, so one pair covers every table window owned by
-            // the same client thread; the maps stop a second hook on a thread that is already
+            // Hooks are per process, not per window, so one pair covers every table window owned by
+            // the same client process; the maps stop a second hook on a process that is already
             // hooked.
-            if (!this._catchMoveMappingHook.ContainsKey(threadId))
+            if (!this._catchMoveMappingHook.ContainsKey(processId))
             {
                 // Hooks are installed on the UI thread because out-of-context callbacks are
                 // delivered to the thread that registered them and need its message loop.
-                Application.Current.Dispatcher.Invoke(() => HookLocation(threadId));
+                Application.Current.Dispatcher.Invoke(() => HookLocation(processId));
             }
 
-            if (!this._catchCloseMappingHook.ContainsKey(threadId))
+            if (!this._catchCloseMappingHook.ContainsKey(processId))
             {
-                Application.Current.Dispatcher.Invoke(() => HookDestroy(threadId));
+                Application.Current.Dispatcher.Invoke(() => HookDestroy(processId));
             }
 
 
         }
 
-        private void HookLocation(uint threadId)
+        private void HookLocation(uint processId)
         {
             var result = WinApi.SetWinEventHook(
                 EventObjectLocationChange,
                 EventObjectLocationChange,
                 IntPtr.Zero,
                 LocationChangeDelegate,
-                threadId,
+                processId,
                 0,
                 WineventOutOfContext);
 
-            // Add throws if the thread is already present, which the ContainsKey checks in
+            // Add throws if the process is already present, which the ContainsKey checks in
             // SetupMovingCatcher prevent. A failed hook handle of zero is stored as well, and
-            // FreeMemory passes it to UnhookWinEvent.
-            _catchMoveMappingHook.Add(threadId, result);
+            // UnhookAll passes it to UnhookWinEvent.
+            _catchMoveMappingHook.Add(processId, result);
         }
 
-        private void HookDestroy(uint threadId)
+        private void HookDestroy(uint processId)
         {
             var result = WinApi.SetWinEventHook(
                 EventObjectDestroy,
                 EventObjectDestroy,
                 IntPtr.Zero,
                 CloseObjectDelegate,
-                threadId,
+                processId,
                 0,
                 WineventOutOfContext);
 
-            _catchCloseMappingHook.Add(threadId, result);
+            _catchCloseMappingHook.Add(processId, result);
         }
 
         /// <summary>
         /// Unhooks every registered WinEvent hook and clears both maps so the next tracked window
         /// registers fresh hooks.
         /// </summary>
-        private void FreeMemory()
+        private void UnhookAll()
         {
             _catchMoveMappingHook.Values.ForEach(moveHook => WinApi.UnhookWinEvent(moveHook));
             _catchCloseMappingHook.Values.ForEach(closeHook => WinApi.UnhookWinEvent(closeHook));

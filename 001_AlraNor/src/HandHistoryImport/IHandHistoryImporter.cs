@@ -16,7 +16,7 @@ namespace HandHistoryImport
 
         void Import(HandContext handHistoryData);
 
-        void ActivateWindows(IntPtr[] windowHandles);
+        void ReleaseWindows(IntPtr[] windowHandles);
 
         void PostText(string text, IntPtr windowHandle);
 

@@ -17,7 +17,7 @@ namespace HandStorage
 {
     internal abstract class HandRecorderBase : BackgroundWorkerBase, IPacketFilter, IHookService, IWorkerHost, IBackgroundService, IDisposable
     {
-        protected IHandHistoryImporter Store;
+        protected IHandHistoryImporter Importer;
 
         protected HandRecorderBase()
         {
@@ -85,7 +85,7 @@ namespace HandStorage
                 // Players are resolved after hole cards are merged, so resolution sees the
                 // filled-in cards.
                 hand.GetHandHistory().Players = ResolvePlayers(hand.GetHandHistory());
-                Store.Import(hand);
+                Importer.Import(hand);
             }
         }
     }

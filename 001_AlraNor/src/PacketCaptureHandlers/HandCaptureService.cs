@@ -43,15 +43,15 @@ namespace PacketCaptureHandlers
             };
         }
 
-        public override bool Matches(TcpPacket a, IPPacket c)
+        public override bool Matches(TcpPacket tcpPacket, IPPacket ipPacket)
         {
-            return ClientConnections.ClientPorts.Values.Contains(a.SourcePort) ||
-                   ClientConnections.ClientPorts.Values.Contains(a.DestinationPort);
+            return ClientConnections.ClientPorts.Values.Contains(tcpPacket.SourcePort) ||
+                   ClientConnections.ClientPorts.Values.Contains(tcpPacket.DestinationPort);
         }
 
-        public override void Save(NetworkPackets.UdpPacket a)
+        public override void Save(NetworkPackets.UdpPacket packet)
         {
-            packetQueue.Enqueue(a);
+            packetQueue.Enqueue(packet);
         }
 
         protected override void OnRun()
@@ -74,26 +74,26 @@ namespace PacketCaptureHandlers
 
         protected virtual void ConfigureSender()
         {
-            var udpReader = new UdpChannels.UdpChannelSettings();
-            udpReader.SetHost(Localization.StringTable.Get(39138));
-            udpReader.SetPort(Localization.StringTable.Get(39160));
-            udpReader.SetRemoteHost(Localization.StringTable.Get(39180));
-            udpReader.SetPath(Localization.StringTable.Get(20398));
-            udpReader.SetRemotePort(Localization.StringTable.Get(39222));
-            udpReader.SetBufferSize(10);
+            var channelSettings = new UdpChannels.UdpChannelSettings();
+            channelSettings.SetHost(Localization.StringTable.Get(39138));
+            channelSettings.SetPort(Localization.StringTable.Get(39160));
+            channelSettings.SetRemoteHost(Localization.StringTable.Get(39180));
+            channelSettings.SetPath(Localization.StringTable.Get(20398));
+            channelSettings.SetRemotePort(Localization.StringTable.Get(39222));
+            channelSettings.SetBufferSize(10);
 
             MessageSender = ServiceLocator.Current.GetInstance<Commands.ICommandSet>();
-            MessageSender.Execute(udpReader);
+            MessageSender.Execute(channelSettings);
             MessageSender.Close();
         }
 
         protected void ConfigureStorage()
         {
-            var o = GetAppServices().GetSettings();
-            Store = ServiceLocator.Current
+            var settings = GetSettingsStore().GetSettings();
+            Importer = ServiceLocator.Current
                 .GetInstance<HandHistoryImport.IHandHistoryImporter>(
-                    Exporting.ExportNameFormatter.FormatFileName(o.Database, o.OutputFormat));
-            Store.SetBusy(IsAdvancedLogging());
+                    Exporting.ExportNameFormatter.FormatFileName(settings.Database, settings.OutputFormat));
+            Importer.SetBusy(IsAdvancedLogging());
         }
 
         protected void ProcessPackets()
@@ -115,7 +115,7 @@ namespace PacketCaptureHandlers
             {
                 try
                 {
-                    if (!packetQueue.TryDequeue(out var rowData))
+                    if (!packetQueue.TryDequeue(out var packet))
                     {
                         Task.Delay(100).Wait();
                         continue;
@@ -123,26 +123,26 @@ namespace PacketCaptureHandlers
 
                     if (IsExtraLogging())
                     {
-                        DumpPacket(rowData, Localization.StringTable.Get(39260));
+                        DumpPacket(packet, Localization.StringTable.Get(39260));
                     }
 
-                    if (!recordFinder.FindRecords(rowData, out var packets))
+                    if (!recordFinder.FindRecords(packet, out var envelopes))
                     {
                         continue;
                     }
 
-                    foreach (var payload in packets)
+                    foreach (var payload in envelopes)
                     {
-                        var app = processLauncher.Launch(rowData);
+                        var process = processLauncher.Launch(packet);
 
                         if (!IsRelevantPackage(payload))
                         {
                             continue;
                         }
 
-                        var localHwnd = windowLocator.FindWindow(app, payload);
+                        var localHwnd = windowLocator.FindWindow(process, payload);
                         payload.WindowHandle = (int)localHwnd;
-                        payload.ProcessId = app?.Id ?? 0;
+                        payload.ProcessId = process?.Id ?? 0;
 
                         if (IsAdvancedLogging())
                         {
@@ -158,37 +158,37 @@ namespace PacketCaptureHandlers
                                     payload))
                             {
                                 LogProvider.Log.Info(this, $"进入牌局: {payload.TableId} {localHwnd}, localIp: {payload.Seat}");
-                                Store.PostText(Localization.StringTable.Get(39344),
+                                Importer.PostText(Localization.StringTable.Get(39344),
                                                localHwnd);
                             }
                             else
                             {
                                 LogProvider.Log.Info(this, $"进入牌局（未识别到明确的进入房间）: {payload.TableId} {localHwnd}, localIp: {payload.Seat}");
-                                Store.PostKey(Localization.StringTable.Get(39580),
+                                Importer.PostKey(Localization.StringTable.Get(39580),
                                               localHwnd);
                             }
                         }
 
                         if (handConverter.TryGetHandHistory(payload, localHwnd, out var handHistory))
                         {
-                            var booleanValue = handConverter.IsTableVisible(payload);
+                            var isTableVisible = handConverter.IsTableVisible(payload);
                             LogProvider.Log.Info(this,
-                                $"保存手牌（新协议 HandId:{handHistory.HandId} TableName:{handHistory.TableName} Type:{handHistory.GameDescription?.Identifier} PID:{app?.Id ?? 0} ClintHwnd:{localHwnd}, localIp: {payload.Seat}, IsMTT: {booleanValue}）}}");
+                                $"保存手牌（新协议 HandId:{handHistory.HandId} TableName:{handHistory.TableName} Type:{handHistory.GameDescription?.Identifier} PID:{process?.Id ?? 0} ClintHwnd:{localHwnd}, localIp: {payload.Seat}, IsMTT: {isTableVisible}）}}");
 
-                            var newWithHwnd = new HandContexts.HandContext();
-                            newWithHwnd.SetHandId(localHwnd.ToInt32());
-                            newWithHwnd.SetHandHistory(handHistory);
-                            newWithHwnd.SetWindowHandle(booleanValue ? localHwnd : IntPtr.Zero);
+                            var handContext = new HandContexts.HandContext();
+                            handContext.SetHandId(localHwnd.ToInt32());
+                            handContext.SetHandHistory(handHistory);
+                            handContext.SetWindowHandle(isTableVisible ? localHwnd : IntPtr.Zero);
 
                             if (!licenseManager.IsHandWithinLicenseLimits(handHistory))
                             {
                                 LogProvider.Log.Info(this,
                                     $"保存手牌 BB识别不了 handId {handHistory.HandId} bb {handHistory.GameDescription.Limit.BigBlind}  hwnd {localHwnd}, localIp: {payload.Seat}");
-                                Store.PostKey(Localization.StringTable.Get(40008),
+                                Importer.PostKey(Localization.StringTable.Get(40008),
                                               localHwnd);
                                 continue;
                             }
-                            Enqueue(newWithHwnd, pendingHands);
+                            Enqueue(handContext, pendingHands);
                         }
 
                         if (payload.PackageType == PackageType.LeaveRoomRSP ||
@@ -196,7 +196,7 @@ namespace PacketCaptureHandlers
                         {
                             LogProvider.Log.Info(this,
                                 $"离开牌局: {payload.TableId} {localHwnd}, localIp: {payload.Seat}");
-                            windowLocator.ForgetWindow(app, payload);
+                            windowLocator.ForgetWindow(process, payload);
                             ScheduleHandleRemoval(localHwnd);
                             activeHandles.Remove(localHwnd);
                         }
@@ -208,28 +208,28 @@ namespace PacketCaptureHandlers
                 }
             }
 
-            Store.ActivateWindows(activeHandles.ToArray());
-            Store.Cancel();
+            Importer.ReleaseWindows(activeHandles.ToArray());
+            Importer.Cancel();
         }
 
-        protected virtual void TryHandlePayload<TPayload>(SearchModels.PackageEnvelope a,
-                                                          Action<TPayload> c, Action e)
+        protected virtual void TryHandlePayload<TPayload>(SearchModels.PackageEnvelope envelope,
+                                                          Action<TPayload> onParsed, Action onFailed)
         {
             if (SerializationHelper.TryDeserialize<TPayload>(
-                    a.Body, out var payload))
+                    envelope.Body, out var payload))
             {
-                c?.Invoke(payload);
+                onParsed?.Invoke(payload);
             }
             else
             {
                 LogProvider.Log.Warn(this, $"反序列化 {typeof(TPayload)} 不成功");
-                e?.Invoke();
+                onFailed?.Invoke();
             }
         }
 
-        protected static bool IsRelevantPackage(SearchModels.PackageEnvelope a)
+        protected static bool IsRelevantPackage(SearchModels.PackageEnvelope envelope)
         {
-            switch (a.PackageType)
+            switch (envelope.PackageType)
             {
                 case PackageType.ActionBRC:
                 case PackageType.BlindStatusBRC:
@@ -259,100 +259,100 @@ namespace PacketCaptureHandlers
             }
         }
 
-        protected static bool ShouldTrackPackage(SearchModels.PackageEnvelope a)
+        protected static bool ShouldTrackPackage(SearchModels.PackageEnvelope envelope)
         {
-            return a.PackageType != PackageType.SelUserInfoRSP && a.PackageType != PackageType.GetUserMarksREQ &&
-                   a.PackageType != PackageType.GetUserMarksRSP;
+            return envelope.PackageType != PackageType.SelUserInfoRSP && envelope.PackageType != PackageType.GetUserMarksREQ &&
+                   envelope.PackageType != PackageType.GetUserMarksRSP;
         }
 
-        protected virtual void SendJsonMessage(SearchModels.PackageEnvelope a)
+        protected virtual void SendJsonMessage(SearchModels.PackageEnvelope envelope)
         {
             try
             {
                 using (var memoryStream = new MemoryStream())
                 {
-                    Serializer.Serialize(memoryStream, a);
+                    Serializer.Serialize(memoryStream, envelope);
 
-                    var packetJson = Convert.ToBase64String(memoryStream.ToArray());
+                    var packetBase64 = Convert.ToBase64String(memoryStream.ToArray());
 
-                    MessageSender.Open(packetJson);
+                    MessageSender.Open(packetBase64);
                 }
             }
             catch (Exception er)
             {
-                LogProvider.Log.Error(this, $"当前协议类型 {a.PackageType}", er);
+                LogProvider.Log.Error(this, $"当前协议类型 {envelope.PackageType}", er);
             }
         }
 
-        protected virtual void SendJsonMessage<TContent>(SearchModels.PackageEnvelope a)
+        protected virtual void SendJsonMessage<TContent>(SearchModels.PackageEnvelope envelope)
         {
             try
             {
-                if (a.PackageType == PackageType.HeartBeatREQ || a.PackageType == PackageType.HeartBeatRSP)
+                if (envelope.PackageType == PackageType.HeartBeatREQ || envelope.PackageType == PackageType.HeartBeatRSP)
                 {
                     return;
                 }
 
                 if (!SerializationHelper.TryDeserialize<TContent>(
-                        a.Body, out var packetJson))
+                        envelope.Body, out var content))
                 {
                     LogProvider.Log.Warn(this, $"反序列化 {typeof(TContent)} 不成功");
                 }
 
-                var publicPayloadJson = new PacketRecord<TContent>();
-                publicPayloadJson.SetKind(a.PackageType);
-                publicPayloadJson.Direction = a.Direction;
-                publicPayloadJson.SetSeat(a.Seat);
-                publicPayloadJson.SetProcessId(a.ProcessId);
-                publicPayloadJson.SetWindowHandle(a.WindowHandle);
-                publicPayloadJson.Content = packetJson;
-                publicPayloadJson.SetCapturedAt(a.CapturedAt);
-                publicPayloadJson.SetTableId(a.TableId);
-                publicPayloadJson.SetSequence(a.Sequence);
+                var record = new PacketRecord<TContent>();
+                record.SetKind(envelope.PackageType);
+                record.Direction = envelope.Direction;
+                record.SetSeat(envelope.Seat);
+                record.SetProcessId(envelope.ProcessId);
+                record.SetWindowHandle(envelope.WindowHandle);
+                record.Content = content;
+                record.SetCapturedAt(envelope.CapturedAt);
+                record.SetTableId(envelope.TableId);
+                record.SetSequence(envelope.Sequence);
 
-                var jsonString_1 = Newtonsoft.Json.JsonConvert.SerializeObject(publicPayloadJson, Newtonsoft.Json.Formatting.Indented, new StringEnumConverter());
-                MessageSender.Open(jsonString_1);
+                var json = Newtonsoft.Json.JsonConvert.SerializeObject(record, Newtonsoft.Json.Formatting.Indented, new StringEnumConverter());
+                MessageSender.Open(json);
             }
             catch (Exception er)
             {
-                LogProvider.Log.Error(this, $"当前协议类型 {a.PackageType}", er);
+                LogProvider.Log.Error(this, $"当前协议类型 {envelope.PackageType}", er);
             }
         }
 
-        private void DumpPacket(NetworkPackets.UdpPacket a, string c)
+        private void DumpPacket(NetworkPackets.UdpPacket packet, string suffix)
         {
-            var str = Path.Combine(Localization.StringTable.Get(20398),
-                                  a.ToString().Replace(Localization.StringTable.Get(9050),
+            var dumpPath = Path.Combine(Localization.StringTable.Get(20398),
+                                  packet.ToString().Replace(Localization.StringTable.Get(9050),
                                                        Localization.StringTable.Get(7376))
                                       .Replace(Localization.StringTable.Get(40374),
-                                               Localization.StringTable.Get(1236))) + c;
+                                               Localization.StringTable.Get(1236))) + suffix;
 
             var parser = new PbPacketParsing.PbPacketParser();
 
             var stringBuilder = new StringBuilder();
 
             stringBuilder.AppendLine(Localization.StringTable.Get(40382));
-            stringBuilder.AppendLine($"Port={a.GetTimestamp()}");
+            stringBuilder.AppendLine($"Port={packet.GetTimestamp()}");
             stringBuilder.AppendLine($"Date={DateTime.Now}");
             stringBuilder.AppendLine($"TimeStamp={DateTime.Now.Ticks}");
-            stringBuilder.AppendLine($"PacketLength={a.GetSequence()}");
-            stringBuilder.AppendLine($"ProtoID={(parser.StartsWithHeader(a.GetPayload()) ? parser.GetFrameLength(a.GetPayload()) : 0)}");
-            stringBuilder.AppendLine($"FullLength={a.GetPayload().Length}");
+            stringBuilder.AppendLine($"PacketLength={packet.GetSequence()}");
+            stringBuilder.AppendLine($"ProtoID={(parser.StartsWithHeader(packet.GetPayload()) ? parser.GetFrameLength(packet.GetPayload()) : 0)}");
+            stringBuilder.AppendLine($"FullLength={packet.GetPayload().Length}");
             stringBuilder.AppendLine(Localization.StringTable.Get(40696));
             stringBuilder.AppendLine(Localization.StringTable.Get(40710));
-            stringBuilder.AppendLine(BitConverter.ToString(a.GetPayload())
+            stringBuilder.AppendLine(BitConverter.ToString(packet.GetPayload())
                                       .Replace(Localization.StringTable.Get(1236),
                                                Localization.StringTable.Get(3354)));
             stringBuilder.AppendLine(Localization.StringTable.Get(40778));
             stringBuilder.AppendLine(Localization.StringTable.Get(40846));
-            File.AppendAllText(str, stringBuilder.ToString());
+            File.AppendAllText(dumpPath, stringBuilder.ToString());
         }
 
-        protected override HandHistories.Objects.Players.PlayerList ResolvePlayers(HandHistory a)
+        protected override HandHistories.Objects.Players.PlayerList ResolvePlayers(HandHistory hand)
         {
-            var players = a.Players;
-            var maxPlayers = a.GameDescription.SeatType.MaxPlayers;
-            var seatNumber = a.Hero?.SeatNumber ?? 0;
+            var players = hand.Players;
+            var maxPlayers = hand.GameDescription.SeatType.MaxPlayers;
+            var seatNumber = hand.Hero?.SeatNumber ?? 0;
 
             // 1V1 = 2 , 3Max = 3 , 6Max = 6 , 9Max = 9 modelMaxPlayer
             if (seatNumber != 0 && heroSeatByTableSize.ContainsKey(maxPlayers))
@@ -360,27 +360,27 @@ namespace PacketCaptureHandlers
                 var step = (heroSeatByTableSize[maxPlayers] - seatNumber) % maxPlayers;
                 foreach (var player in players)
                 {
-                    player.SeatNumber = CalculatedPlace(player.SeatNumber, step, maxPlayers);
+                    player.SeatNumber = RotateSeat(player.SeatNumber, step, maxPlayers);
                 }
 
-                a.DealerButtonPosition = CalculatedPlace(a.DealerButtonPosition, step, maxPlayers);
+                hand.DealerButtonPosition = RotateSeat(hand.DealerButtonPosition, step, maxPlayers);
             }
 
             return players;
         }
 
-        protected virtual void ScheduleHandleRemoval(IntPtr a)
+        protected virtual void ScheduleHandleRemoval(IntPtr windowHandle)
         {
             Task.Run(() =>
             {
                 Task.Delay(4000).Wait();
-                Store.ActivateWindows(new[] { a });
+                Importer.ReleaseWindows(new[] { windowHandle });
             });
         }
 
-        private static int CalculatedPlace(int a, int c, int e)
+        private static int RotateSeat(int seat, int offset, int tableSize)
         {
-            return (a + c + e - 1) % e + 1;
+            return (seat + offset + tableSize - 1) % tableSize + 1;
         }
 
         private class PacketRecord<TContent>
@@ -400,9 +400,9 @@ namespace PacketCaptureHandlers
                 return kind;
             }
 
-            public void SetKind(PackageType a)
+            public void SetKind(PackageType value)
             {
-                kind = a;
+                kind = value;
             }
 
             public PacketDirections.PacketDirection Direction
@@ -416,9 +416,9 @@ namespace PacketCaptureHandlers
                 return seat;
             }
 
-            public void SetSeat(int a)
+            public void SetSeat(int value)
             {
-                seat = a;
+                seat = value;
             }
 
             public DateTime GetCapturedAt()
@@ -426,9 +426,9 @@ namespace PacketCaptureHandlers
                 return capturedAt;
             }
 
-            public void SetCapturedAt(DateTime a)
+            public void SetCapturedAt(DateTime value)
             {
-                capturedAt = a;
+                capturedAt = value;
             }
 
             public long GetSequence()
@@ -436,9 +436,9 @@ namespace PacketCaptureHandlers
                 return sequence;
             }
 
-            public void SetSequence(long a)
+            public void SetSequence(long value)
             {
-                sequence = a;
+                sequence = value;
             }
 
             public int GetTableId()
@@ -446,9 +446,9 @@ namespace PacketCaptureHandlers
                 return tableId;
             }
 
-            public void SetTableId(int a)
+            public void SetTableId(int value)
             {
-                tableId = a;
+                tableId = value;
             }
 
             public int GetProcessId()
@@ -456,9 +456,9 @@ namespace PacketCaptureHandlers
                 return processId;
             }
 
-            public void SetProcessId(int a)
+            public void SetProcessId(int value)
             {
-                processId = a;
+                processId = value;
             }
 
             public int GetWindowHandle()
@@ -466,9 +466,9 @@ namespace PacketCaptureHandlers
                 return windowHandle;
             }
 
-            public void SetWindowHandle(int a)
+            public void SetWindowHandle(int value)
             {
-                windowHandle = a;
+                windowHandle = value;
             }
 
             public TContent Content
