@@ -64,8 +64,8 @@ namespace AlraNor.Tests
         public void FeedStartRunsAndStopEndsTheCaptureAndHandCaptureWorkers()
         {
             var feed = new ObservableFeed();
-            feed.Filter<ISession>();
-            feed.Filter<ICaptureHandler>();
+            feed.Add<ISession>();
+            feed.Add<ICaptureHandler>();
             var capture = (IBackgroundService)feed.Fetch<ISession>();
             var hands = feed.Fetch<ICaptureHandler>();
             try
@@ -109,7 +109,7 @@ namespace AlraNor.Tests
         private static void WithRunningFilter(Action<ExposedCapture, RecordingHandCapture> body)
         {
             var feed = ServiceLocator.Current.GetInstance<IObservableFeed>();
-            feed.Filter<RecordingHandCapture>();
+            feed.Add<RecordingHandCapture>();
             var filter = feed.Fetch<RecordingHandCapture>();
             try
             {

@@ -209,7 +209,7 @@ namespace AlraNor.Tests
 
             if (winner)
             {
-                yield return Frames.Frame(PackageType.WinnerRSP, new SnapshotBundle { Records = new[] { new SnapshotRecord { Seat = 2, StartedAtTicks = 3900 } } });
+                yield return Frames.Frame(PackageType.WinnerRSP, new SnapshotBundle { Records = new[] { new SnapshotRecord { Seat = 2, Amount = 3900 } } });
             }
         }
 

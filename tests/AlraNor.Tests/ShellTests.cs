@@ -64,7 +64,7 @@ namespace AlraNor.Tests
         public void CaptureDoesNotStartWithoutAnActivatedLicence()
         {
             var feed = ServiceLocator.Current.GetInstance<IObservableFeed>();
-            feed.Filter<ICaptureHandler>();
+            feed.Add<ICaptureHandler>();
             try
             {
                 new MainWindowViewModel().StartCapture();

@@ -110,7 +110,7 @@ namespace AlraNor
 
             // Shutdown only requests an exit and returns, so the remaining startup steps are
             // skipped after a failed check.
-            if (!CheckPacketFilesCorupted())
+            if (!ArePacketFilesIntact())
             {
                 return;
             }
@@ -140,7 +140,7 @@ namespace AlraNor
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool CheckPacketFilesCorupted()
+        private bool ArePacketFilesIntact()
         {
             var packetDllPath = Program.CodeBlock8();
             var packetDllPath1 = Program.CodeBlock9();

@@ -25,7 +25,7 @@ namespace Feeds
             }
         }
 
-        public void Filter<T>()
+        public void Add<T>()
         {
             var worker = ServiceLocator.Current.GetInstance<T>();
             lock (workers)

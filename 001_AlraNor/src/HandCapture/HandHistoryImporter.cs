@@ -157,7 +157,7 @@ namespace HandCapture
 
             var snapshot = new XmlSnapshot();
 
-            snapshot.PlayerId = handHistoryData.GetHandHistory().HandId.ToString();
+            snapshot.HandId = handHistoryData.GetHandHistory().HandId.ToString();
             snapshot.Document = ipokerHand.ToHandHistoryXmlDocument();
             // Tournament hands are keyed by tournament id and cash hands by the cleaned table
             // name, so hands from one tournament share a key across tables.

@@ -21,12 +21,12 @@ namespace HandHistoryFormatting
         #region Constructors
         private readonly bool usePlayerId;
         private readonly bool blindAndPrefaceAlways;
-        public HandHistoryFormatter(bool useUsernames, bool blindAndPrefaceAlways = false)
+        public HandHistoryFormatter(bool usePlayerId, bool blindAndPrefaceAlways = false)
         {
             currencySymbol = "$";
             gameDescription = "Game";
-            // A true useUsernames flag shows PlayerName and a false one shows PlayerNick.
-            usePlayerId = useUsernames;
+            // A true usePlayerId flag shows PlayerName and a false one shows PlayerNick.
+            this.usePlayerId = usePlayerId;
             this.blindAndPrefaceAlways = blindAndPrefaceAlways;
         }
         public HandHistoryFormatter()

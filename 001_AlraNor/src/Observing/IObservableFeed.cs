@@ -13,7 +13,7 @@ namespace Observing
         /// <summary>
         /// Resolves T from the container and keeps that instance.
         /// </summary>
-        void Filter<T>();
+        void Add<T>();
 
         /// <summary>
         /// True once the workers were started and then stopped.

@@ -710,7 +710,7 @@ namespace PPPokerImport
 			gameType = table.IsOmaha() ? (GameCodeGroups.IsFiveCardOmaha(table.GetGameCode()) ? (GameCodeGroups.IsHiLo(table.GetGameCode()) ? GameType.FiveCardPotLimitOmahaHiLo : GameType.FiveCardPotLimitOmaha) : (GameCodeGroups.IsHiLo(table.GetGameCode()) ? GameType.PotLimitOmahaHiLo : GameType.PotLimitOmaha)) : table.GetGameCode() == GameCode.ShortDeck ? GameType.NoLimitHoldem6P : GameType.NoLimitHoldem;
 			handHistory.GameDescription = new GameDescriptor(EnumPokerSites.PPPoker, gameType, Limit.FromSmallBlindBigBlind(table.GetSmallBlind(), table.GetBigBlind(), Currency.All, table.Ante > 0m, table.Ante), TableType.FromTableTypeDescriptions(tableType), SeatType.FromMaxPlayers(table.GetMaxPlayers(), false), tournament);
 			handHistory.GameDescription.Identifier = table.GetRoomId();
-			handHistory.TableName = !table.IsTournament() ? $"{table.GetOrderId()}-{table.GetTableNumber()}-{table.GetRoomId()}" : $"{table.GetTableNumber()}";
+			handHistory.TableName = !table.IsTournament() ? $"{table.GetOrderId()}-{table.GetTableName()}-{table.GetRoomId()}" : $"{table.GetTableName()}";
 			foreach (var seatStack in response.SeatStacks)
 			{
 				// Every seat that has a stack must have a known user. If one is missing the hand
@@ -919,9 +919,8 @@ namespace PPPokerImport
 			foreach (var record in snapshot.Records)
 			{
 				var player = GetPlayer(handHistory, record.Seat + 1, true);
-				// The win amount comes from the record field named StartedAtTicks.
-				handHistory.HandActions.Add(new WinningsAction(player.PlayerName, HandActionType.WINS, record.StartedAtTicks, record.Round, 0));
-				player.Win += record.StartedAtTicks;
+				handHistory.HandActions.Add(new WinningsAction(player.PlayerName, HandActionType.WINS, record.Amount, record.PotNumber, 0));
+				player.Win += record.Amount;
 			}
 		}
 

@@ -3,13 +3,13 @@ using SharpPcap;
 namespace PacketCapture
 {
     /// <summary>
-    /// An opened capture device with its running flag and its packet (error) counter.
+    /// An opened capture device with its running flag and its error counter.
     /// </summary>
     internal class CaptureSession
     {
         private readonly ICaptureDevice device;
         private volatile bool running;
-        private int packetCount;
+        private int errorCount;
 
         public CaptureSession(ICaptureDevice device)
         {
@@ -18,9 +18,9 @@ namespace PacketCapture
 
         public ICaptureDevice GetDevice() => device;
 
-        public int GetPacketCount() => packetCount;
+        public int GetErrorCount() => errorCount;
 
-        public void SetPacketCount(int count) => packetCount = count;
+        public void SetErrorCount(int count) => errorCount = count;
 
         public bool IsRunning() => running;
 

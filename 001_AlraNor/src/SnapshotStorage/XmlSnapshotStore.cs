@@ -69,7 +69,7 @@ namespace SnapshotStorage
                     if (doc == null)
                     {
                         File.WriteAllText(strFileName, snapshot.Document.InnerXml);
-                        LogProvider.Log.Info(this, $"保存{snapshot.PlayerId}信息，保存路径为：{strFileName}");
+                        LogProvider.Log.Info(this, $"保存{snapshot.HandId}信息，保存路径为：{strFileName}");
                         return;
                     }
 
@@ -94,7 +94,7 @@ namespace SnapshotStorage
                     UpdateNode(oldDoc, doc, StringTable.GetString(19054));
 
                     //没有这个牌桌时添加进去
-                    if (!IfHaveNodeLocalName(doc, snapshot.PlayerId))
+                    if (!IfHaveNodeLocalName(doc, snapshot.HandId))
                     {
                         // The node must be imported because it belongs to another XmlDocument, and
                         // AppendChild would reject it otherwise.
@@ -106,7 +106,7 @@ namespace SnapshotStorage
                     // without reading the disk.
                     dicDocument[strFileName] = doc;
                     File.WriteAllText(strFileName, doc.InnerXml);
-                    LogProvider.Log.Info(this, $"更新{snapshot.PlayerId}信息，保存路径为：{strFileName}");
+                    LogProvider.Log.Info(this, $"更新{snapshot.HandId}信息，保存路径为：{strFileName}");
 
                     #endregion
                 }

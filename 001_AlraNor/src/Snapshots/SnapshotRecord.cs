@@ -3,7 +3,7 @@ using ProtoBuf;
 namespace Snapshots
 {
     /// <summary>
-    /// One win: the seat, the pot number (Round) and the amount won in hundredths (StartedAtTicks).
+    /// One win: the seat, the pot number and the amount won in hundredths.
     /// </summary>
     [ProtoContract]
     internal class SnapshotRecord
@@ -12,9 +12,9 @@ namespace Snapshots
         public int Seat { get; set; }
 
         [ProtoMember(2)]
-        public int Round { get; set; }
+        public int PotNumber { get; set; }
 
         [ProtoMember(3)]
-        public long StartedAtTicks { get; set; }
+        public long Amount { get; set; }
     }
 }

@@ -260,9 +260,9 @@ namespace Startup
             // The feed is a container singleton, so these filters apply to every consumer that
             // resolves it.
             IObservableFeed feed = ServiceLocator.Current.GetInstance<IObservableFeed>();
-            feed.Filter<ISession>();
-            feed.Filter<ICaptureHandler>();
-            feed.Filter<IEmulatorMonitor>();
+            feed.Add<ISession>();
+            feed.Add<ICaptureHandler>();
+            feed.Add<IEmulatorMonitor>();
             // Output of the session is attached to the capture handler, so packets from capture
             // reach hand handling.
             feed.Fetch<ISession>().Attach<ICaptureHandler>();

@@ -80,7 +80,7 @@ namespace TableStates
 
         public void SetPotType(PotType value) => potType = value;
 
-        public string GetTableNumber() => tableName;
+        public string GetTableName() => tableName;
 
         public void SetTableName(string value) => tableName = value;
 

@@ -243,8 +243,8 @@ namespace UpdaterService
                                 fileStream.Write(data, 0, bytesRead);
                                 
                                 totalBytesRead += bytesRead;
-                                var persents = (double)totalBytesRead / responseLength * 100;
-                                OnProgressChanged((int)persents);
+                                var percent = (double)totalBytesRead / responseLength * 100;
+                                OnProgressChanged((int)percent);
                                 
                             } 
                             while (bytesRead > 0);
@@ -308,7 +308,7 @@ namespace UpdaterService
             {
                 try
                 {
-                    var tempDir = new DirectoryInfo(AppPaths.GetLogDirectory());
+                    var tempDir = new DirectoryInfo(AppPaths.GetUnpackDirectory());
                     if (!tempDir.Exists)
                     {
                         tempDir.Create();
@@ -354,8 +354,8 @@ namespace UpdaterService
                                     await streamFile.WriteAsync(data, 0, bytesRead);
                                     totalBytesRead += bytesRead;
 
-                                    var persents = (double)totalBytesRead / entry.Length *100;
-                                    OnProgressChanged((int)persents);
+                                    var percent = (double)totalBytesRead / entry.Length *100;
+                                    OnProgressChanged((int)percent);
                                     
                                 } 
                                 while (bytesRead > 0);
@@ -394,7 +394,7 @@ namespace UpdaterService
         {
             try
             {
-                var tempDir = AppPaths.GetLogDirectory() + @"\";
+                var tempDir = AppPaths.GetUnpackDirectory() + @"\";
                 var folder = file.FullName.Remove(file.FullName.IndexOf(tempDir), tempDir.Length);
                 var temp = folder.Remove(folder.LastIndexOf(file.Name));
                 if (!Directory.Exists(temp) && !string.IsNullOrWhiteSpace(temp))
@@ -417,8 +417,8 @@ namespace UpdaterService
                         await streamFile.WriteAsync(data, 0, bytesRead);
                         totalBytesRead += bytesRead;
 
-                        var percents = (double)totalBytesRead / file.Length * 100;
-                        OnProgressChanged((int)percents);
+                        var percent = (double)totalBytesRead / file.Length * 100;
+                        OnProgressChanged((int)percent);
                     }
                     while (bytesRead > 0);
 

@@ -16,7 +16,7 @@ namespace XmlSnapshotModels
 
         public string TableName { get; set; }
 
-        public string PlayerId { get; set; }
+        public string HandId { get; set; }
 
         public string SourceName { get; set; }
     }

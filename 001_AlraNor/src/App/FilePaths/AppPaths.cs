@@ -45,7 +45,7 @@ namespace App.FilePaths
             return Path.Combine(GetTempDirectory(), "PPPC_Updates");
         }
 
-        public static string GetLogDirectory()
+        public static string GetUnpackDirectory()
         {
             return Path.Combine(GetAppDataDirectory(), "new");
         }

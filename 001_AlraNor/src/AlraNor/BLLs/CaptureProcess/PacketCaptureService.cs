@@ -40,7 +40,7 @@ namespace AlraNor.BLLs.CaptureProcess
 
         private bool m_enableAdvancedLogging;
 
-        private readonly IObservableFeed m_Standalones;
+        private readonly IObservableFeed m_Feed;
 
         #endregion
 
@@ -51,7 +51,7 @@ namespace AlraNor.BLLs.CaptureProcess
             m_resume = new ManualResetEventSlim();
             m_listeners = new BlockingCollection<IPacketFilter>();
             m_connections = new ConcurrentStack<CaptureSession>();
-            m_Standalones = ServiceLocator.Current.GetInstance<IObservableFeed>();
+            m_Feed = ServiceLocator.Current.GetInstance<IObservableFeed>();
         }
 
         #endregion
@@ -70,15 +70,15 @@ namespace AlraNor.BLLs.CaptureProcess
         /// </summary>
         public void Attach<T>() where T : IPacketFilter
         {
-            if (m_Standalones == null)
+            if (m_Feed == null)
             {
                 return;
             }
 
-            var l = m_Standalones.Fetch<T>();
-            if (l != null)
+            var listener = m_Feed.Fetch<T>();
+            if (listener != null)
             {
-                m_listeners.Add(l);
+                m_listeners.Add(listener);
             }
         }
 
@@ -222,13 +222,12 @@ namespace AlraNor.BLLs.CaptureProcess
                 }
                 catch (Exception e)
                 {
-                    // The packet counter serves as an error counter here. Only the first three
-                    // failures per session are logged; later ones are ignored and reading
-                    // continues.
-                    if (conn.GetPacketCount() < 3)
+                    // Only the first three failures per session are logged; later ones are
+                    // ignored and reading continues.
+                    if (conn.GetErrorCount() < 3)
                     {
                         LogProvider.Log.Error(this, $"Could not listen device {conn.GetDevice().Name} - {conn.GetDevice().Description} - repeating", e);
-                        conn.SetPacketCount(conn.GetPacketCount() + 1);
+                        conn.SetErrorCount(conn.GetErrorCount() + 1);
                     }
                 }
             }
