@@ -149,9 +149,9 @@ namespace Connection {
 
 namespace UpdateClient {
 	internal interface UpdaterBase : IDisposable {
-		bool TryGetNewerVersion (string path, string version);
-		AlraNor.Updater.Core.ApplicationInfo GetNewerVersion (string path, string version, out bool updateAvailable);
-		Task<DirectoryInfo> UpdateAsync (string source, string destination, bool force);
+		bool TryGetNewerVersion (string guid, string assemblyPath);
+		AlraNor.Updater.Core.ApplicationInfo GetNewerVersion (string guid, string assemblyPath, out bool updateAvailable);
+		Task<DirectoryInfo> UpdateAsync (string guid, string applicationPath, bool doNotMoveData);
 		Task InitializeAsync (string key = null, X509Certificate2 certificate = null);
 		bool IsInitialized { get; }
 		event EventHandler<OperationProgressEventArgs> ProgressChanged;

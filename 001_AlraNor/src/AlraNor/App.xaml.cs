@@ -142,11 +142,9 @@ namespace AlraNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ArePacketFilesIntact()
         {
-            var packetDllPath = Program.CodeBlock8();
-            var packetDllPath1 = Program.CodeBlock9();
             // paths, hashes and length are parallel arrays; index i of each describes the same
             // file.
-            var paths = new[] { packetDllPath, packetDllPath1, Program.CodeBlockA() };
+            var paths = new[] { Program.CodeBlock8(), Program.CodeBlock9(), Program.CodeBlockA() };
             var hashes = new[] { Program.CodeBlockB(), Program.CodeBlockC(), Program.CodeBlockD() };
             // Expected sizes in bytes. A file fails if either its hash or its size differs.
             var length = new[] { 1032192, 59624, 62696 };

@@ -16,7 +16,7 @@ namespace CommandSets
         private UdpChannelSettings settings;
         private UdpClient client;
 
-        public void Execute(UdpChannelSettings channelSettings)
+        public void Configure(UdpChannelSettings channelSettings)
         {
             lock (sync)
             {
@@ -37,7 +37,7 @@ namespace CommandSets
         /// Settings that name no valid address or port throw here when a message is sent, and the
         /// caller logs it.
         /// </summary>
-        public void Open(string message)
+        public void Send(string message)
         {
             lock (sync)
             {
@@ -51,6 +51,6 @@ namespace CommandSets
             }
         }
 
-        public void Start() => Close();
+        public void Reset() => Close();
     }
 }

@@ -8,7 +8,7 @@ namespace Commands
         /// <summary>
         /// Takes the channel settings.
         /// </summary>
-        void Execute(UdpChannels.UdpChannelSettings settings);
+        void Configure(UdpChannels.UdpChannelSettings settings);
 
         /// <summary>
         /// Closes the open channel, if any; the next message opens it with the current settings.
@@ -18,12 +18,12 @@ namespace Commands
         /// <summary>
         /// Sends one message, opening the channel first if it is not open.
         /// </summary>
-        void Open(string message);
+        void Send(string message);
 
         /// <summary>
         /// Returns the sender to its fresh state for the next run: the channel is closed and the
         /// settings are kept.
         /// </summary>
-        void Start();
+        void Reset();
     }
 }

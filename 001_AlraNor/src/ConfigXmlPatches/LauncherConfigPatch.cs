@@ -11,7 +11,7 @@ namespace ConfigXmlPatches {
     private static readonly string[] AttributesToReset;
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsApplied() {
-      string configPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.GetString(20698), Localization.StringTable.GetString(23742), Localization.StringTable.GetString(24864));
+      string configPath = AppPaths.GetRoamingConfigPath();
       if (!File.Exists(configPath)) {
         LogProvider.Log.Error(this, Localization.StringTable.GetString(24886) + configPath + Localization.StringTable.GetString(7376));
         return true;
@@ -25,7 +25,7 @@ namespace ConfigXmlPatches {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Apply() {
       XmlNode settingsNode;
-      string configPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Localization.StringTable.GetString(20698), Localization.StringTable.GetString(23742), Localization.StringTable.GetString(24864));
+      string configPath = AppPaths.GetRoamingConfigPath();
       if (!File.Exists(configPath)) {
         LogProvider.Log.Error(this, Localization.StringTable.GetString(24886) + configPath + Localization.StringTable.GetString(7376));
         return;

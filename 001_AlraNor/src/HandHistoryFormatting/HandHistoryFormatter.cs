@@ -155,7 +155,7 @@ namespace HandHistoryFormatting
                     {
                         // Once the action reaches the street where the second run starts, street
                         // headers carry the "Board: " prefix.
-                        builder.AppendLine(this.FormatStreetHeader(handAction.Street, handToConvert, multipleRunStartStreet <= handAction.Street ? "Board: " + string.Empty : string.Empty));
+                        builder.AppendLine(this.FormatStreetHeader(handAction.Street, handToConvert, multipleRunStartStreet <= handAction.Street ? "Board: " : string.Empty));
                         currentStreet = handAction.Street;
                         // Contributions are tracked per street, so raise amounts in FormatAction
                         // are measured only against bets on the current street.
@@ -181,7 +181,7 @@ namespace HandHistoryFormatting
                 {
                     for (var street = currentStreet + 1; street <= handToConvert.CommunityCards.Street; street++)
                     {
-                        builder.AppendLine(this.FormatStreetHeader(street, handToConvert, multipleRunStartStreet <= street ? "Board: " + string.Empty : string.Empty));
+                        builder.AppendLine(this.FormatStreetHeader(street, handToConvert, multipleRunStartStreet <= street ? "Board: " : string.Empty));
                     }
                 }
 
@@ -246,7 +246,7 @@ namespace HandHistoryFormatting
                 if (handToConvert.CommunityCards.Count > 0)
                 {
                     var boardText = handToConvert.CommunityCards.ToString(", ");
-                    var boardPrefix = handToConvert.IsRunItMultiple ? "Board: " + string.Empty : string.Empty;
+                    var boardPrefix = handToConvert.IsRunItMultiple ? "Board: " : string.Empty;
 
                     if (!string.IsNullOrEmpty(boardPrefix))
                     {
@@ -435,7 +435,7 @@ namespace HandHistoryFormatting
             var isAllIn = handAction.HandActionType == HandActionType.ALL_IN;
             // An all-in is described by the action it came from, such as a call or raise, and "
             // and is all-in" is appended.
-            var actionType = isAllIn && handAction is AllInAction ? ((AllInAction)handAction).SourceActionType : handAction.HandActionType;
+            var actionType = isAllIn && handAction is AllInAction allInAction ? allInAction.SourceActionType : handAction.HandActionType;
 
             var description = string.Empty;
             switch (actionType)

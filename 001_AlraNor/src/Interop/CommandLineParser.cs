@@ -41,7 +41,7 @@ namespace Interop
                 {
                     // Each entry is one pointer wide, so with 8-byte pointers entry 2 sits at
                     // offset 16.
-                    IntPtr argument = Marshal.ReadIntPtr(argv, i * Marshal.SizeOf(typeof(IntPtr)));
+                    IntPtr argument = Marshal.ReadIntPtr(argv, i * IntPtr.Size);
                     // Strings are copied into managed memory before the finally block frees the
                     // native block.
                     arguments[i] = Marshal.PtrToStringUni(argument);

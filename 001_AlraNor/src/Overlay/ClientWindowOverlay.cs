@@ -74,7 +74,7 @@ namespace Overlay {
 			SetIsEnabled(false);
 			SetIsShown(false);
 		}
-		public void Attach(IntPtr p, string title){
+		public void Attach(IntPtr parentHandle, string title){
 			// A second Attach call is ignored while an overlay exists, even for a different
 			// parent.
 			if(this.m_Overlay != null) {
@@ -85,7 +85,7 @@ namespace Overlay {
 			// only after a new attach.
 			this.CenterScreen = ServiceLocator.Current.GetInstance<ISettingsStore>().GetSettings().CenterScreen;
 
-			m_Parent = p;
+			m_Parent = parentHandle;
 			RECT parentRect = new RECT();
 			// Client rect origin is always 0,0; ClientToScreen turns it into the screen position
 			// of the client area, excluding borders and caption.
@@ -112,11 +112,11 @@ namespace Overlay {
             // WS_POPUP | WS_CLIPSIBLINGS
             uint style = 0x84000000u;
             // WS_EX_NOACTIVATE | WS_EX_LAYERED | WS_EX_NOPARENTNOTIFY
-            int exStyle = 0x08080004;
-			m_Overlay = new OverlayWindow(m_DebugFileName, title, m_Parent, style, (uint)exStyle, parentLocation, overlaySize);
+            uint exStyle = 0x08080004u;
+			m_Overlay = new OverlayWindow(m_DebugFileName, title, m_Parent, style, exStyle, parentLocation, overlaySize);
 			if(m_Overlay.Handle() != System.IntPtr.Zero) {
 				// LWA_ALPHA
-				WinApi.SetLayeredWindowAttributes(m_Overlay.Handle(), 0u, (byte)0, 2u);
+				WinApi.SetLayeredWindowAttributes(m_Overlay.Handle(), 0u, 0, 2u);
 				WinApi.ShowWindow(m_Overlay.Handle(), ShowWindowCommands.Show);
 				SetIsShown(true);
 				Title = title;

@@ -569,8 +569,8 @@ namespace PPPokerImport
 			table.SetRoomId(response.RoomInfo.RoomId);
 			table.SetPotType(response.RoomPotType);
 			table.SetTableName(config.GetCustomName().Length > 0 ? config.GetCustomName() : config.GetDefaultName());
-			table.Ante = (decimal) config.Ante;
-			table.SetBlindLevel((decimal) config.GetBlind());
+			table.Ante = config.Ante;
+			table.SetBlindLevel(config.GetBlind());
 			table.SetMaxSeats(config.GetMaxSeats());
 			table.SetHeroSeat(-1);
 			table.SetIsOmaha(config.IsOmaha());
@@ -728,8 +728,8 @@ namespace PPPokerImport
 		private void ParseBlindStatusBroadcast(BlindStatusBroadcast broadcast,
 			TableState table)
 		{
-			table.SetBlindLevel((decimal) broadcast.Blind);
-			table.Ante = (decimal) broadcast.Ante;
+			table.SetBlindLevel(broadcast.Blind);
+			table.Ante = broadcast.Ante;
 		}
 
 		private void ParseRoundStartBroadcast(RoundStartBroadcast broadcast,
@@ -820,13 +820,13 @@ namespace PPPokerImport
 				// A call, bet or raise that leaves no chips is recorded as an all-in.
 				if (allInActionTypes.Contains(actionType) && broadcast.RemainingStack == 0L)
 				{
-					action = new AllInAction(playerName, broadcast.Amount, handHistory.CommunityCards.Street, false, actionsMap[broadcast.ActionType], 0);
+					action = new AllInAction(playerName, broadcast.Amount, handHistory.CommunityCards.Street, false, actionType, 0);
 					table.GetStandUpSeats()
 						.Remove(broadcast.SeatId);
 				}
 				else
 				{
-					action = new HandAction(playerName, actionsMap[broadcast.ActionType], broadcast.Amount, handHistory.CommunityCards.Street, false, 0);
+					action = new HandAction(playerName, actionType, broadcast.Amount, handHistory.CommunityCards.Street, false, 0);
 					if (action.HandActionType == HandActionType.FOLD) table.GetStandUpSeats()
 						.Remove(broadcast.SeatId);
 				}

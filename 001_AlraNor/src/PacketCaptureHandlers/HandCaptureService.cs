@@ -68,7 +68,7 @@ namespace PacketCaptureHandlers
             }
 
             packetQueue.Clear();
-            MessageSender?.Start();
+            MessageSender?.Reset();
             RaiseStopped();
         }
 
@@ -83,7 +83,7 @@ namespace PacketCaptureHandlers
             channelSettings.SetBufferSize(10);
 
             MessageSender = ServiceLocator.Current.GetInstance<Commands.ICommandSet>();
-            MessageSender.Execute(channelSettings);
+            MessageSender.Configure(channelSettings);
             MessageSender.Close();
         }
 
@@ -275,7 +275,7 @@ namespace PacketCaptureHandlers
 
                     var packetBase64 = Convert.ToBase64String(memoryStream.ToArray());
 
-                    MessageSender.Open(packetBase64);
+                    MessageSender.Send(packetBase64);
                 }
             }
             catch (Exception er)
@@ -311,7 +311,7 @@ namespace PacketCaptureHandlers
                 record.SetSequence(envelope.Sequence);
 
                 var json = Newtonsoft.Json.JsonConvert.SerializeObject(record, Newtonsoft.Json.Formatting.Indented, new StringEnumConverter());
-                MessageSender.Open(json);
+                MessageSender.Send(json);
             }
             catch (Exception er)
             {

@@ -18,10 +18,10 @@ namespace PokerStatistics
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal CalculateRake(HandHistory handHistory)
         {
-            decimal num = handHistory.HandActions.Where(p => p.IsWinningsAction).Sum(p => p.Amount);
+            decimal winnings = handHistory.HandActions.Where(p => p.IsWinningsAction).Sum(p => p.Amount);
             // TotalPot.Value throws if TotalPot is null; with no winnings actions the whole pot
             // counts as rake.
-            return handHistory.TotalPot.Value - num;
+            return handHistory.TotalPot.Value - winnings;
         }
     }   
 }

@@ -77,29 +77,27 @@ namespace SnapshotStorage
 
                     #region 已有文件
 
-                    // Despite the local name, this is the incoming snapshot. The document loaded
-                    // from disk is doc.
-                    XmlDocument oldDoc = snapshot.Document;
-                    oldDoc.PreserveWhitespace = true;
+                    // The incoming snapshot; the document loaded from disk is doc.
+                    XmlDocument snapshotDoc = snapshot.Document;
+                    snapshotDoc.PreserveWhitespace = true;
 
-                    XmlNode friendly = oldDoc.SelectSingleNode(StringTable.GetString(18950));
+                    XmlNode handNode = snapshotDoc.SelectSingleNode(StringTable.GetString(18950));
 
                     // The snapshot is passed as the source and the stored document as the target.
                     // Only these fields are refreshed; all other content in the stored file is
                     // kept.
-                    UpdateNode(oldDoc, doc, StringTable.GetString(18966));
-                    UpdateNode(oldDoc, doc, StringTable.GetString(18984));
-                    UpdateNode(oldDoc, doc, StringTable.GetString(19012));
-                    UpdateNode(oldDoc, doc, StringTable.GetString(19036));
-                    UpdateNode(oldDoc, doc, StringTable.GetString(19054));
+                    UpdateNode(snapshotDoc, doc, StringTable.GetString(18966));
+                    UpdateNode(snapshotDoc, doc, StringTable.GetString(18984));
+                    UpdateNode(snapshotDoc, doc, StringTable.GetString(19012));
+                    UpdateNode(snapshotDoc, doc, StringTable.GetString(19036));
+                    UpdateNode(snapshotDoc, doc, StringTable.GetString(19054));
 
                     //没有这个牌桌时添加进去
-                    if (!IfHaveNodeLocalName(doc, snapshot.HandId))
+                    if (!HasHandNode(doc, snapshot.HandId))
                     {
                         // The node must be imported because it belongs to another XmlDocument, and
                         // AppendChild would reject it otherwise.
-                        XmlNode xmlTempNode = doc.ImportNode(friendly, true);
-                        doc.DocumentElement.AppendChild(xmlTempNode);
+                        doc.DocumentElement.AppendChild(doc.ImportNode(handNode, true));
                     }
 
                     // The merged document is cached so later saves for the same path build on it
@@ -200,11 +198,11 @@ namespace SnapshotStorage
             }
         }
 
-        private static bool IfHaveNodeLocalName(XmlDocument doc, string friendName)
+        private static bool HasHandNode(XmlDocument doc, string handId)
         {
-            // The player id is placed into an XPath format string. The node counts as present if
+            // The hand id is placed into an XPath format string. The node counts as present if
             // at least one match exists.
-            string xPath = string.Format(StringTable.GetString(19336), friendName);
+            string xPath = string.Format(StringTable.GetString(19336), handId);
             return doc.SelectSingleNode(xPath) != null;
         }
     }

@@ -163,11 +163,11 @@ namespace Startup
 
             // View keys come from the string table, so region or navigation code must use the same
             // table entries to find these views.
-            Container.RegisterType<IViewModelContainer, SettingsView>(StringTable.GetString(8790));
-            Container.RegisterType<IViewModelContainer, RegistrationView>(StringTable.GetString(8828));
-            Container.RegisterType<IViewModelContainer, NotificationView>(StringTable.GetString(8874));
-            Container.RegisterType<IViewModelContainer, UpdateView>(StringTable.GetString(8920));
-            Container.RegisterType<IViewModelContainer, DBSelectionView>(StringTable.GetString(8954));
+            Container.RegisterType<IViewModelContainer, SettingsView>(PopupViews.Settings);
+            Container.RegisterType<IViewModelContainer, RegistrationView>(PopupViews.Registration);
+            Container.RegisterType<IViewModelContainer, NotificationView>(PopupViews.Notification);
+            Container.RegisterType<IViewModelContainer, UpdateView>(PopupViews.Update);
+            Container.RegisterType<IViewModelContainer, DBSelectionView>(PopupViews.DBSelection);
 
             Container.RegisterType<ISettingsViewModel, SettingsViewModel>();
             Container.RegisterType<IRegistrationViewModel, RegistrationViewModel>();

@@ -1,9 +1,8 @@
 namespace UpdateServices
 {
     /// <summary>
-    /// PT4 follow-ups offered after PT4 is selected. The code names no PT4 file or setting they
-    /// change, so each one is recorded as done for the running session (the service is resolved
-    /// anew each time, hence the static state).
+    /// PT4 follow-ups offered after PT4 is selected. Each one is recorded as done for the running
+    /// session (the service is resolved anew each time, hence the static state).
     /// </summary>
     internal class UpdateService : IUpdateService
     {

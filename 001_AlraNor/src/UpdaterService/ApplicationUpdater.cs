@@ -395,15 +395,15 @@ namespace UpdaterService
             try
             {
                 var tempDir = AppPaths.GetUnpackDirectory() + @"\";
-                var folder = file.FullName.Remove(file.FullName.IndexOf(tempDir), tempDir.Length);
-                var temp = folder.Remove(folder.LastIndexOf(file.Name));
-                if (!Directory.Exists(temp) && !string.IsNullOrWhiteSpace(temp))
+                var targetPath = file.FullName.Remove(file.FullName.IndexOf(tempDir), tempDir.Length);
+                var targetDirectory = targetPath.Remove(targetPath.LastIndexOf(file.Name));
+                if (!Directory.Exists(targetDirectory) && !string.IsNullOrWhiteSpace(targetDirectory))
                 {
-                    Directory.CreateDirectory(temp);
+                    Directory.CreateDirectory(targetDirectory);
                 }
 
                 using (var stream = file.OpenRead())
-                using (var streamFile = File.Create(folder))
+                using (var streamFile = File.Create(targetPath))
                 {
                     OnFileCopying(file.Name);
 

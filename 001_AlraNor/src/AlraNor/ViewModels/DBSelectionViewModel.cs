@@ -115,8 +115,7 @@ namespace AlraNor.ViewModels
                 // shown only when the check fails.
                 if (!dbManager.CheckRequirement(updateMessage))
                 {
-                    var o = new DialogNotification(updateMessage);
-                    this.NotificationRequest.Raise(o);
+                    this.NotificationRequest.Raise(new DialogNotification(updateMessage));
 
                     // This relies on Raise having run the dialog's actions before returning. Only
                     // an explicit Cancel stops the selection; OK proceeds even if the installation

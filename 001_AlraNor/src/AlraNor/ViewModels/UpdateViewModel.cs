@@ -155,12 +155,12 @@ namespace AlraNor.ViewModels
                     }
                 }
             }
-            catch (UpdaterException nre)
+            catch (UpdaterException ex)
             {
                 // Catch order matters: updater errors map to a localized enum message, and a
                 // missing file gets its own text. Anything else is logged before a generic
                 // message.
-                ExceptionHandling(nre);
+                ExceptionHandling(ex);
             }
             catch (FileNotFoundException)
             {
