@@ -35,11 +35,11 @@ namespace AutoImportSetup
         /// should only run after this returns true, since the client may hold or overwrite its
         /// settings file.
         /// </summary>
-        public virtual bool CheckRequirement(MessageDialog result)
+        public virtual bool CheckRequirement(MessageDialog dialog)
         {
             if (IsPokerClientRunning())
             {
-                result.Notification = CommonResourceManager.Instance.GetResourceString(NotRunningResourceKey);
+                dialog.Notification = CommonResourceManager.Instance.GetResourceString(NotRunningResourceKey);
                 return false;
             }
 

@@ -25,7 +25,7 @@ namespace AlraNor.ViewModels
     {
         #region Fields
 
-        private readonly ISettingsStore DataStorage;
+        private readonly ISettingsStore settingsStore;
         private SettingsModel settings;
         private InteractionRequest<INotification> notificationRequest;
         private ReactiveUI.ReactiveCommand<DatabaseType, System.Reactive.Unit> selectCommand;
@@ -39,7 +39,7 @@ namespace AlraNor.ViewModels
         {
             // Resolved here but only read in Configure, so the settings snapshot is taken each
             // time the popup is configured rather than at construction.
-            this.DataStorage = ServiceLocator.Current.GetInstance<ISettingsStore>();
+            this.settingsStore = ServiceLocator.Current.GetInstance<ISettingsStore>();
         }
 
         #endregion
@@ -50,7 +50,7 @@ namespace AlraNor.ViewModels
         public override void Configure(object viewModelInfo)
         {
             this.NotificationRequest = new InteractionRequest<INotification>();
-            this.settings = this.DataStorage.GetSettings();
+            this.settings = this.settingsStore.GetSettings();
 
             // The command parameter must be a DatabaseType. Each execution runs the whole install,
             // save and close sequence.
@@ -158,7 +158,7 @@ namespace AlraNor.ViewModels
 
             // Settings are saved before the follow-up dialogs are shown. Declining those dialogs
             // therefore never reverts the selection.
-            this.DataStorage.SaveSettings(this.settings);
+            this.settingsStore.SaveSettings(this.settings);
 
             // Only PT4 and HM2 have follow-up steps. Other databases go straight to logging and
             // closing.

@@ -126,10 +126,10 @@ namespace AlraNor.ViewModels
                 {
                     // Handlers are attached before InitializeAsync so status raised during
                     // initialization is already shown. Unzip and copy events share one handler.
-                    updater.StatusChanged += UpdaterUtilities_ProgressMessage;
-                    updater.ProgressChanged += UpdaterUtilities_ProgressChanged;
-                    updater.FileUnzipping += UpdaterUtilities_ExtractionProgressChanged;
-                    updater.FileCopying += UpdaterUtilities_ExtractionProgressChanged;
+                    updater.StatusChanged += Updater_StatusChanged;
+                    updater.ProgressChanged += Updater_ProgressChanged;
+                    updater.FileUnzipping += Updater_FileOperationChanged;
+                    updater.FileCopying += Updater_FileOperationChanged;
 
                     await updater.InitializeAsync(null, null);
 
@@ -203,18 +203,18 @@ namespace AlraNor.ViewModels
             StatusMessage = CommonResourceManager.Instance.GetEnumResource(exception.GetError());
         }
 
-        void UpdaterUtilities_ExtractionProgressChanged(object sender, OperationChangedEventArgs e)
+        void Updater_FileOperationChanged(object sender, OperationChangedEventArgs e)
         {
             StatusMessage = string.Format(CommonResourceManager.Instance.GetResourceString("UpdateExtractingXResourceKey"), CommonResourceManager.Instance.GetEnumResource(e.GetStatus()),
                                                 e.GetMessage());
         }
 
-        private void UpdaterUtilities_ProgressChanged(object sender, OperationProgressEventArgs e)
+        private void Updater_ProgressChanged(object sender, OperationProgressEventArgs e)
         {
             CurrentProgress = e.GetPercent();
         }
 
-        private void UpdaterUtilities_ProgressMessage(object sender, StatusChangedEventArgs e)
+        private void Updater_StatusChanged(object sender, StatusChangedEventArgs e)
         {
             // Each new status resets progress to 0, so the percentage shown belongs to the current
             // stage.
